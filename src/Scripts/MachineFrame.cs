@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class MachineFrame : MonoBehaviour
+{
+	public void init()
+	{
+		
+	}
+}
