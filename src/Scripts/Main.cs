@@ -339,6 +339,7 @@ public class Main : MonoBehaviour
 	{
 		save_instance();
 		PlayerPrefs.SetInt("Main::coming_from_machine", 1);
+		Application.LoadLevelAsync("Loading");
 	}
 	
 	#region Instance Handling

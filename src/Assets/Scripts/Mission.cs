@@ -19,7 +19,7 @@ public class Mission : MonoBehaviour {
 		[SerializeField()]
 		public int m_amount_of_energy = 0;
 		[SerializeField()]
-		public ItemBase.ItemType m_spawn_item_type = ItemBase.ItemType.SINGLE_PURCHASE;
+		public ItemBase.ItemType m_spawn_item_type = ItemBase.ItemType.ITEM_NONE;
 		[SerializeField()]
 		public ItemBase m_specific_item_to_spawn = null;
 	}
@@ -41,7 +41,7 @@ public class Mission : MonoBehaviour {
 	[SerializeField()]
 	float m_wait_to_pop_up_next_after_finished = 0f;
 	[SerializeField()]
-	MainSubHUDManager.Arrows m_arrow_tutorial_to_show = MainSubHUDManager.Arrows.INVALID;
+	MainSubHUDManager.Arrows m_arrow_tutorial_to_show = MainSubHUDManager.Arrows.None;
 	[SerializeField()]
 	bool m_arrow_tutorial_show_on_complete = false;
 	[SerializeField()]

@@ -120,13 +120,13 @@ public class DailyBonusManager: MonoBehaviour {
 					break;
 				case DailyBonusType.Experience:
 					for(int i = 0; i < (machine_two_unlocked ? 2 : 1); ++i){
-						int current_level = PlayerPrefs.GetInt("scene" + i + "::bonus_xp", 0);
+						int current_level = PlayerPrefs.GetInt("scene" + i + "::m_current_level", 0);
 						
 						// make sure tutorial is complete otherwise we want to leave the
 						// prefs as is.
 						if(current_level > 0){
 							PlayerPrefs.SetInt("scene" + i + "::bonus_xp", 
-											(current_level + m_rewarded_item.get_amount()));
+											(PlayerPrefs.GetInt("scene" + i + "::bonus_xp", 0) + m_rewarded_item.get_amount()));
 						}
 					}
 					break;

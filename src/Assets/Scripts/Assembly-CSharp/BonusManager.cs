@@ -1155,7 +1155,7 @@ public class BonusManager : MonoBehaviour
 			int i = 0;
 			while (i < m_special_item_num_coin_shower)
 			{
-				if (ScalabilityManager.get_current_device_category_static() == ScalabilityManager.DeviceCategory.LOW_PERFORMANCE)
+				if (ScalabilityManager.get_instance().get_current_device_category() == ScalabilityManager.DeviceCategories.DEVICE_LOW)
 				{
 					spawner.spawn_random_item_of_type(ItemBase.ItemType.ITEM_COIN, false);
 				}

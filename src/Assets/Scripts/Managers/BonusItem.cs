@@ -50,7 +50,7 @@ public class BonusItem : MonoBehaviour {
 	{
 		if(m_bonus_manager)
 		{
-			if(m_bonus_manager.activate_bonus(m_bonus_type))
+			if(m_bonus_manager.activate_bonus(m_bonus_type, true))
 			{
 				if(m_activated_animation_sprite)
 				{

@@ -50,11 +50,11 @@ public class BonusItemWithGenericReward : BonusItem {
 														m_reward_tiers[trade_in_tier].m_max_mana_amount,
 														m_reward_tiers[trade_in_tier].m_max_consumable_amount,
 			         									m_reward_tiers[trade_in_tier].m_spawn_item_type,
-														m_reward_tiers[trade_in_tier].m_affected_by_double_bonus);
+														m_reward_tiers[trade_in_tier].m_affected_by_double_bonus, false);
 		}
 		else
 		{
-			m_bonus_manager.activate_bonus(get_bonus_type());
+			m_bonus_manager.activate_bonus(get_bonus_type(), true);
 		}
 	}	
 

@@ -737,7 +737,7 @@ public class MissionManager : MonoBehaviour
             }
 
             MainSubHUDManager.Arrows arrow = m_current_mission.getTutorialArrow();
-            if (arrow != MainSubHUDManager.Arrows.NONE )  //missions with no arrows have NONE for the enum (default)
+            if (arrow != MainSubHUDManager.Arrows.None )  //missions with no arrows have NONE for the enum (default)
             {
                 if (completing && m_current_mission.getTutorialArrowShowOnComplete() ||         // if its completing and should show on complete or
                    (!completing && !m_current_mission.getTutorialArrowShowOnComplete()))        // its not completing and shouldnt show on complete

@@ -71,6 +71,11 @@ public class MainMenu:MonoBehaviour
 		{
 			int days_logon = 0;
 			bool show_logout_popup = process_logon_update(out days_logon);
+			if(m_daily_bonus_manager)
+			{
+				m_daily_bonus_manager.init(days_logon);
+				m_daily_bonus_manager.give_daily_bonus(machine_two_unlocked != 0);
+			}
 			if(m_welcome_screen)
 			{
 				m_welcome_screen.init(!(machine_two_unlocked==0));

@@ -293,26 +293,26 @@ public class ShopScreen : MonoBehaviour
         {
             if (instance)
             {
-                instance.increment_premium_consumables(0x19u, true);
+                instance.increment_premium_consumables(0x19, true);
             }
         }
         else if (item_id.Equals(s_grabs_150))
         {
             if (instance)
             {
-                instance.increment_premium_consumables(150u, true);
+                instance.increment_premium_consumables(150, true);
             }
         }
         else if (item_id.Equals(s_grabs_350))
         {
             if (instance)
             {
-                instance.increment_premium_consumables(350u, true);
+                instance.increment_premium_consumables(350, true);
             }
         }
         else if (item_id.Equals(s_grabs_850) && instance)
         {
-            instance.increment_premium_consumables(850u, true);
+            instance.increment_premium_consumables(850, true);
         }
         if (this.m_loading_sprite)
         {
@@ -330,7 +330,7 @@ public class ShopScreen : MonoBehaviour
         }
         else
         {
-            instance.increment_current_consumable((uint) numer_of_consumables, false);
+            instance.increment_current_consumable(numer_of_consumables, false);
             this.update_level_and_coin_amount();
         }
     }
