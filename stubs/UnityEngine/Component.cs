@@ -23,7 +23,6 @@ namespace UnityEngine
 
         public Component GetComponent(Type type) => m_game_object.GetComponent(type);
         public T GetComponent<T>() => m_game_object.GetComponent<T>();
-        public Component GetComponent(string type) => m_game_object.GetComponent(type);
         public Component[] GetComponents(Type type) => m_game_object.GetComponents(type);
         public T[] GetComponents<T>() => m_game_object.GetComponents<T>();
         public Component GetComponentInChildren(Type type) => m_game_object.GetComponentInChildren(type);
@@ -56,9 +55,6 @@ namespace UnityEngine
     public class MonoBehaviour : Behaviour
     {
         internal bool m_awoken, m_enable_sent, m_started;
-        public bool useGUILayout = true;
-
-        public static void print(object message) => Debug.Log(message);
 
         // ---- coroutines ----
         public Coroutine StartCoroutine(IEnumerator routine) => Coroutines.Start(this, routine, null);
@@ -69,7 +65,6 @@ namespace UnityEngine
             if (!found) Debug.LogError($"Coroutine '{methodName}' couldn't be started!");
             return routine == null ? null : Coroutines.Start(this, routine, methodName);
         }
-        public Coroutine StartCoroutine_Auto(IEnumerator routine) => StartCoroutine(routine);
         public void StopCoroutine(string methodName) => Coroutines.Stop(this, methodName);
         public void StopAllCoroutines() => Coroutines.Stop(this, null);
 
@@ -78,7 +73,5 @@ namespace UnityEngine
         public void InvokeRepeating(string methodName, float time, float repeatRate) => Invokes.Add(this, methodName, time, repeatRate);
         public void CancelInvoke() => Invokes.Cancel(this, null);
         public void CancelInvoke(string methodName) => Invokes.Cancel(this, methodName);
-        public bool IsInvoking() => Invokes.Pending(this, null);
-        public bool IsInvoking(string methodName) => Invokes.Pending(this, methodName);
     }
 }

@@ -137,8 +137,6 @@ namespace UnityEngine
 
         internal static void Cancel(MonoBehaviour mb, string name) =>
             s_items.RemoveAll(i => ReferenceEquals(i.mb, mb) && (name == null || i.name == name));
-        internal static bool Pending(MonoBehaviour mb, string name) =>
-            s_items.Any(i => ReferenceEquals(i.mb, mb) && (name == null || i.name == name));
         internal static void Clear() => s_items.Clear();
     }
 }

@@ -11,14 +11,6 @@ namespace UnityEngine
         public static void LogWarning(object message, Object context) => Write("Warning: ", message);
         public static void LogError(object message) { Host.Errors.Add(message?.ToString() ?? "Null"); Write("Error: ", message); }
         public static void LogError(object message, Object context) => LogError(message);
-        public static void LogException(Exception exception) => Runtime.LogException(exception);
-        public static void DrawLine(Vector3 start, Vector3 end) { }
-        public static void DrawLine(Vector3 start, Vector3 end, Color color) { }
-        public static void DrawLine(Vector3 start, Vector3 end, Color color, float duration) { }
-        public static void DrawRay(Vector3 start, Vector3 dir) { }
-        public static void DrawRay(Vector3 start, Vector3 dir, Color color) { }
-        public static void DrawRay(Vector3 start, Vector3 dir, Color color, float duration) { }
-        public static void Break() { }
 
         static void Write(string kind, object message)
         {

@@ -19,10 +19,6 @@ namespace UnityEngine
 
         public GameObject() : this("New Game Object") { }
         public GameObject(string name) : this(name, true) { }
-        public GameObject(string name, params Type[] components) : this(name, true)
-        {
-            foreach (Type t in components) AddComponent(t);
-        }
         internal GameObject(string name, bool register)
         {
             this.name = name;
@@ -44,8 +40,6 @@ namespace UnityEngine
                 if (value) Runtime.Activated(this); else Runtime.Deactivated(this);
             }
         }
-        public bool activeSelf => m_active;
-        public void SetActive(bool value) => active = value;
         public void SetActiveRecursively(bool state)
         {
             foreach (Transform c in transform.m_children.ToArray()) c.gameObject.SetActiveRecursively(state);
@@ -73,11 +67,9 @@ namespace UnityEngine
             return c;
         }
         public T AddComponent<T>() where T : Component => (T)AddComponent(typeof(T));
-        public Component AddComponent(string className) => AddComponent(Runtime.FindType(className));
 
         public Component GetComponent(Type type) => m_components.FirstOrDefault(c => !c.m_destroyed && type.IsInstanceOfType(c));
         public T GetComponent<T>() => (T)(object)GetComponent(typeof(T));
-        public Component GetComponent(string type) => m_components.FirstOrDefault(c => !c.m_destroyed && c.GetType().Name == type);
         public Component[] GetComponents(Type type) => m_components.Where(c => !c.m_destroyed && type.IsInstanceOfType(c)).ToArray();
         public T[] GetComponents<T>() => m_components.Where(c => !c.m_destroyed).OfType<T>().ToArray();
 
@@ -131,8 +123,5 @@ namespace UnityEngine
             }
             return Runtime.Live().FirstOrDefault(g => g.m_active && g.name == name);
         }
-        public static GameObject FindWithTag(string tag) => FindGameObjectWithTag(tag);
-        public static GameObject FindGameObjectWithTag(string tag) => Runtime.Live().FirstOrDefault(g => g.m_active && g.tag == tag);
-        public static GameObject[] FindGameObjectsWithTag(string tag) => Runtime.Live().Where(g => g.m_active && g.tag == tag).ToArray();
     }
 }

@@ -26,14 +26,7 @@ namespace UnityEngine
         public static implicit operator bool(Object o) => Alive(o);
 
         // ---- destruction: queued, done at the end of the frame ----
-        public static void Destroy(Object obj) => Destroy(obj, 0f);
-        public static void Destroy(Object obj, float t)
-        {
-            if (!Alive(obj)) return;
-            if (t <= 0f) Runtime.QueueDestroy(obj);
-            else Runtime.QueueDestroy(obj, Time.time + t);
-        }
-        public static void DestroyImmediate(Object obj) { if (Alive(obj)) Runtime.DestroyNow(obj); }
+        public static void Destroy(Object obj) { if (Alive(obj)) Runtime.QueueDestroy(obj); }
 
         public static void DontDestroyOnLoad(Object target)
         {
@@ -74,6 +67,7 @@ namespace UnityEngine
         {
             var go = new GameObject(src.name, false) { tag = src.tag, layer = src.layer };
             go.m_active = src.m_active;
+            Runtime.Register(go);
             made.Add(go);
             map[src] = go;
             Transform st = src.transform, t = go.transform;
@@ -91,7 +85,6 @@ namespace UnityEngine
             }
             foreach (Transform child in st.m_children.ToArray())
                 if (!child.m_destroyed) CopyTree(child.gameObject, t, map, made);
-            Runtime.Register(go);
             return go;
         }
 

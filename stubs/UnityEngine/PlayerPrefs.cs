@@ -10,8 +10,6 @@ using System.Text;
 
 namespace UnityEngine
 {
-    public sealed class PlayerPrefsException : Exception { public PlayerPrefsException(string error) : base(error) { } }
-
     public static class PlayerPrefs
     {
         static readonly Dictionary<string, object> s_values = new();
@@ -27,7 +25,6 @@ namespace UnityEngine
         public static string GetString(string key) => GetString(key, "");
         public static string GetString(string key, string defaultValue) => s_values.TryGetValue(key, out var v) && v is string s ? s : defaultValue;
         public static bool HasKey(string key) => s_values.ContainsKey(key);
-        public static void DeleteKey(string key) => s_values.Remove(key);
         public static void DeleteAll() => s_values.Clear();
 
         static string FilePath => string.IsNullOrEmpty(Host.DataPath) ? null : Path.Combine(Host.DataPath, "PlayerPrefs.txt");

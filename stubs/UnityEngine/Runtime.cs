@@ -12,7 +12,7 @@ namespace UnityEngine
     {
         internal static int s_hold;                       // > 0 while a scene build or an Instantiate runs: Awake/OnEnable held back
         static readonly List<GameObject> s_objects = new();
-        static readonly List<(Object obj, double at)> s_destroy_queue = new();
+        static readonly List<Object> s_destroy_queue = new();
         internal static readonly Dictionary<string, Action> s_scenes = new();
         internal static readonly List<string> s_scene_order = new();
         internal static string s_pending_load;
@@ -26,9 +26,7 @@ namespace UnityEngine
             for (int i = 0; i < s_objects.Count; i++)
                 if (!s_objects[i].m_destroyed && !s_objects[i].m_prefab) yield return s_objects[i];
         }
-        internal static bool InScene(GameObject go) => go && !go.m_prefab;
         internal static void Compact() => s_objects.RemoveAll(g => g.m_destroyed);
-        internal static List<GameObject> All() => s_objects.ToList();
 
         internal static void SetPrefab(GameObject go, bool prefab)
         {
@@ -95,12 +93,12 @@ namespace UnityEngine
         }
 
         // ---- destruction ----
-        internal static void QueueDestroy(Object obj, double at = -1) => s_destroy_queue.Add((obj, at));
+        internal static void QueueDestroy(Object obj) => s_destroy_queue.Add(obj);
         internal static void FlushDestroyQueue()
         {
-            var due = s_destroy_queue.Where(d => d.at <= Time.s_time + 1e-9).ToList();
-            s_destroy_queue.RemoveAll(d => d.at <= Time.s_time + 1e-9);
-            foreach (var d in due) if (d.obj) DestroyNow(d.obj);
+            var due = s_destroy_queue.ToList();
+            s_destroy_queue.Clear();
+            foreach (Object o in due) if (o) DestroyNow(o);
         }
         internal static void DestroyNow(Object obj)
         {
@@ -180,8 +178,6 @@ namespace UnityEngine
             foreach (GameObject g in Live().ToList())
                 if (g && g.transform.parent == null && !g.m_keep_on_load) DestroyTree(g);
             Application.s_loaded_level_name = name;
-            Application.s_loaded_level = s_scene_order.IndexOf(name);
-            Time.s_level_start = Time.s_time;
             Built(build);
         }
         // runs code that makes objects (a scene build), then wakes every new active object
@@ -237,11 +233,8 @@ namespace UnityEngine
             return any;
         }
 
-        internal static void LogException(Exception e) => Debug.LogError($"{e.GetType().Name}: {e.Message}\n{e.StackTrace}");
-
-        internal static Type FindType(string name) =>
-            AppDomain.CurrentDomain.GetAssemblies().SelectMany(a => { try { return a.GetTypes(); } catch (ReflectionTypeLoadException x) { return x.Types.Where(t => t != null); } })
-                .FirstOrDefault(t => t.Name == name && typeof(Component).IsAssignableFrom(t))
-            ?? throw new ArgumentException($"AddComponent: class '{name}' not found");
+        // the script's stack, without the reflection frames that called it
+        internal static void LogException(Exception e) => Debug.LogError($"{e.GetType().Name}: {e.Message}\n" + string.Join("\n",
+            (e.StackTrace ?? "").Split('\n').Select(l => l.TrimEnd()).Where(l => !l.Contains(" System.Reflection.") && !l.Contains(" InvokeStub_"))));
     }
 }

@@ -12,17 +12,14 @@ namespace UnityEngine
         internal static double s_now => s_in_fixed ? s_fixed_time : s_time;
         public static float time => (float)s_now;
         public static float deltaTime => s_in_fixed ? fixedDeltaTime : s_delta;
-        public static float fixedTime => (float)s_fixed_time;
         public static float fixedDeltaTime { get; set; } = 0.02f;
         public static float timeScale { get; set; } = 1f;
         public static float realtimeSinceStartup => (float)s_real;
-        public static float timeSinceLevelLoad => (float)(s_now - s_level_start);
         public static int frameCount => s_frames;
-        internal static double s_level_start;
 
         internal static void Reset()
         {
-            s_time = s_fixed_time = s_real = s_level_start = 0;
+            s_time = s_fixed_time = s_real = 0;
             s_delta = 0f;
             s_in_fixed = false;
             s_frames = 0;
