@@ -17,6 +17,7 @@ namespace UnityEngine
         internal static readonly List<string> s_scene_order = new();
         internal static string s_pending_load;
         internal static AsyncOperation s_pending_op;
+        internal static int s_pending_frames; // an async load takes one more frame, as it takes several in Unity
         internal static bool s_quit_requested;
 
         // ---- objects ----
@@ -157,10 +158,11 @@ namespace UnityEngine
             }
             s_pending_load = name;
             s_pending_op = op;
+            s_pending_frames = op != null ? 1 : 0;
         }
         internal static void LoadPending()
         {
-            if (s_pending_load == null) return;
+            if (s_pending_load == null || s_pending_frames-- > 0) return;
             string name = s_pending_load;
             AsyncOperation op = s_pending_op;
             s_pending_load = null;
