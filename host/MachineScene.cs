@@ -6,8 +6,8 @@
 // hooks the UI objects MachineUI publishes (grab button, power buttons, rotate buttons, shop items) into the world.
 //
 // Layout (metres, y up, the camera looks along +z): the bin floor's top is y = 0 over x, z in [-1, 1], except the
-// basket corner x, z in [-1, -0.6], where the "PrizeBox" trigger fills y in [-0.5, 0]. Items spawn at (0.2, 0.8, 0.2)
-// (+-0.35) and fall on the floor. The claw hangs at y = 1 above them, moves between the near-left corner (-0.8, -0.8)
+// basket corner x, z in [-1, -0.6], where the "PrizeBox" trigger fills y in [-0.5, 0]. Items spawn at (0.3, 0.8, 0.3)
+// (+-0.5) and fall on the floor. The claw hangs at y = 1 above them, moves between the near-left corner (-0.8, -0.8)
 // over the basket and the far-right corner (0.8, 0.8), drops 0.75 and returns over the basket to release.
 using System;
 using System.Collections.Generic;
@@ -80,7 +80,7 @@ public static class MachineScene
 		build_main();
 
 		// the UI half, then the UI objects the world needs
-		build_ui(scene);
+		MachineUI.build(scene);
 		hook_ui();
 
 		build_missions();
@@ -89,7 +89,7 @@ public static class MachineScene
 	// the statics of the last build are not carried into the next
 	private static void clear()
 	{
-		foreach (FieldInfo f in typeof(MachineScene).GetFields(BindingFlags.Public | BindingFlags.Static))
+		foreach (FieldInfo f in typeof(MachineScene).GetFields(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Static))
 		{
 			if (!f.IsLiteral && !f.IsInitOnly)
 			{
@@ -181,9 +181,9 @@ public static class MachineScene
 		// coins: their identifier is their value; coins are collected as soon as the claw is back up
 		coin_prefabs = new ItemBase[]
 		{
-			item_prefab("Coin1", ItemBase.ItemType.ITEM_COIN, -1, 1, 1, ItemBase.ItemWeight.VERY_LIGHT, 70, true, 0.12f),
-			item_prefab("Coin5", ItemBase.ItemType.ITEM_COIN, -1, 5, 3, ItemBase.ItemWeight.LIGHT, 25, true, 0.14f),
-			item_prefab("Coin10", ItemBase.ItemType.ITEM_COIN, -1, 10, 5, ItemBase.ItemWeight.LIGHT, 5, true, 0.16f),
+			item_prefab("Coin1", ItemBase.ItemType.ITEM_COIN, -1, 1, 1, ItemBase.ItemWeight.VERY_LIGHT, 70, true, 0.08f),
+			item_prefab("Coin5", ItemBase.ItemType.ITEM_COIN, -1, 5, 3, ItemBase.ItemWeight.LIGHT, 25, true, 0.09f),
+			item_prefab("Coin10", ItemBase.ItemType.ITEM_COIN, -1, 10, 5, ItemBase.ItemWeight.LIGHT, 5, true, 0.1f),
 		};
 
 		// prizes: one per collection set and rarity, carried to the basket
@@ -193,7 +193,7 @@ public static class MachineScene
 			for (int rarity = 0; rarity < 5; rarity++)
 			{
 				prize_prefabs[set * 5 + rarity] = item_prefab("Prize_" + set + "_" + rarity, ItemBase.ItemType.ITEM_PRIZE,
-					set, rarity, 5 * (rarity + 1), (ItemBase.ItemWeight)rarity, 100, false, 0.2f);
+					set, rarity, 5 * (rarity + 1), (ItemBase.ItemWeight)rarity, 100, false, 0.12f);
 			}
 		}
 
@@ -203,7 +203,7 @@ public static class MachineScene
 		for (int i = 0; i < s_gem_names.Length; i++)
 		{
 			gem_prefabs[i] = item_prefab(s_gem_names[i], ItemBase.ItemType.ITEM_SPECIAL_ITEM, -1, i, 2,
-				ItemBase.ItemWeight.LIGHT, 100, false, 0.15f);
+				ItemBase.ItemWeight.LIGHT, 100, false, 0.09f);
 			Build.add<BonusItem>(gem_prefabs[i].gameObject,
 				"m_bonus_type", s_gem_bonus_types[i],
 				"m_name", s_gem_names[i],
@@ -216,7 +216,7 @@ public static class MachineScene
 		for (int i = 0; i < pieces; i++)
 		{
 			puzzle_piece_prefabs[i] = item_prefab("PuzzlePiece_" + i.ToString("00"), ItemBase.ItemType.ITEM_PUZZLE,
-				scene_number, i, 10, ItemBase.ItemWeight.MEDIUM, 100, false, 0.2f);
+				scene_number, i, 10, ItemBase.ItemWeight.MEDIUM, 100, false, 0.12f);
 		}
 	}
 
@@ -342,7 +342,7 @@ public static class MachineScene
 		s_minus_one_zone = Build.obj("CheckMinusOneZone", corners, -0.35f, 1.0f, -0.35f).transform;
 
 		// the claw carriage: PrizeClawManager moves it; the claw hangs under it
-		GameObject manager = Build.obj("PrizeClawManager", null, 0.1f, 1.0f, 0.1f);
+		GameObject manager = Build.obj("PrizeClawManager", null, 0.2f, 1.0f, 0.2f);
 		default_claw = claw("Claw", manager, 0, -0.1f, 0, out s_grab_position);
 
 		// the magnet power's hit box, around the claw, on while the power runs
@@ -440,9 +440,9 @@ public static class MachineScene
 		// the Spawner: the items are its children
 		GameObject spawner_go = Build.obj("Spawner");
 		spawner_go.tag = "Spawner";
-		s_spawn_location = Build.obj("SpawnLocation", bin, 0.2f, 0.8f, 0.2f).transform;
+		s_spawn_location = Build.obj("SpawnLocation", bin, 0.3f, 0.8f, 0.3f).transform;
 		spawner = Build.add<Spawner>(spawner_go,
-			"m_deviation", 0.35f,
+			"m_deviation", 0.5f,
 			"m_spawn_location", s_spawn_location,
 			"m_prizes_normal", prize_prefabs,
 			"m_coins_normal", coin_prefabs,
@@ -798,13 +798,6 @@ public static class MachineScene
 		main_camera.nearClipPlane = 0.1f;
 		main_camera.farClipPlane = 50;
 
-		// the second camera (index 1) is the one the puzzle page shakes; it looks at the puzzle
-		GameObject puzzle_camera = Build.obj("PuzzleCamera", null, 0, 0, 2);
-		Camera pc = Build.add<Camera>(puzzle_camera);
-		pc.orthographic = true;
-		pc.orthographicSize = 2;
-		pc.depth = 1;
-
 		// the how-to-move hand: a swipe, then a tap on the grab button
 		how_to_move_animation = Build.obj("HowToMoveHand", null, 0, 0.5f, -1.2f);
 		Build.add<MeshRenderer>(how_to_move_animation);
@@ -828,7 +821,6 @@ public static class MachineScene
 			"m_fill_time_delta", 0.25f,
 			"m_item_weight_definitions", new GameClawz.ItemWeightDefinitions(),
 			"m_joystick_manager", joystick_manager,
-			"m_cameras", new Camera[] { main_camera, pc },
 			"m_camera_rotation_point", rotation_point,
 			"m_camera_rotation_objects_to_hide", new GameObject[0],
 			"m_how_to_move_animation", hand,
@@ -855,55 +847,45 @@ public static class MachineScene
 
 	#region hooking the UI
 
-	private static Type ui_type()
-	{
-		return typeof(MachineScene).Assembly.GetType("MachineUI");
-	}
-
-	private static void build_ui(int scene)
-	{
-		Type t = ui_type();
-		if (t != null)
-		{
-			t.GetMethod("build", BindingFlags.Public | BindingFlags.Static).Invoke(null, new object[] { scene });
-		}
-	}
-
-	// a UI object MachineUI publishes, by its field's name (null when it has no such field)
-	private static T ui<T>(string field) where T : class
-	{
-		Type t = ui_type();
-		FieldInfo f = t == null ? null : t.GetField(field, BindingFlags.Public | BindingFlags.Static);
-		return f == null ? null : f.GetValue(null) as T;
-	}
-
 	private static void hook_ui()
 	{
-		UIActionBtn grab_button = ui<UIActionBtn>("grab_button");
+		UIActionBtn grab_button = MachineUI.grab_button;
 		Build.set(prize_claw_manager,
 			"m_grab_button", grab_button,
-			"m_cheapest_grabs_item_in_shop", ui<ShopItem>("cheapest_grabs_shop_item"));
+			"m_cheapest_grabs_item_in_shop", MachineUI.cheapest_grabs_shop_item);
 		if (grab_button)
 		{
 			Build.set(game, "m_how_to_move_grab_transform", grab_button.transform);
 		}
 
 		// the power buttons, one per power in BonusTypes order
-		UIActionBtn[] power_buttons = ui<UIActionBtn[]>("power_buttons");
+		UIActionBtn[] power_buttons = MachineUI.power_buttons;
 		for (int i = 0; power_buttons != null && i < power_buttons.Length && i < power_bonuses.Length; i++)
 		{
 			Build.set(power_bonuses[i], "m_button_script", power_buttons[i]);
 		}
 
+		// the cameras: the main one, and (index 1) the GUI camera that shows the puzzle page, which a collected
+		// puzzle piece shakes
+		GameObject gui_camera_object = GameObject.Find("GUICamera");
+		Camera gui_camera = gui_camera_object ? gui_camera_object.GetComponent<Camera>() : null;
+		if (!gui_camera)
+		{
+			gui_camera = Build.add<Camera>(Build.obj("PuzzleCamera", null, 0, 0, -10));
+			gui_camera.orthographic = true;
+			gui_camera.depth = 1;
+		}
+		Build.set(game, "m_cameras", new Camera[] { main_camera, gui_camera });
+
 		// the rotate arrows (and their texts) stay off while the view turns
 		Build.set(game,
-			"m_camera_rotation_left_object", force_deactivate(ui<Component>("rotate_left_button")),
-			"m_camera_rotation_right_object", force_deactivate(ui<Component>("rotate_right_button")),
-			"m_camera_rotation_left_text_object", force_deactivate(ui<Component>("rotate_left_text")),
-			"m_camera_rotation_right_text_object", force_deactivate(ui<Component>("rotate_right_text")));
+			"m_camera_rotation_left_object", force_deactivate(MachineUI.rotate_left_button),
+			"m_camera_rotation_right_object", force_deactivate(MachineUI.rotate_right_button),
+			"m_camera_rotation_left_text_object", force_deactivate(MachineUI.rotate_left_text),
+			"m_camera_rotation_right_text_object", force_deactivate(MachineUI.rotate_right_text));
 
 		// the puzzle goes on the puzzle page when there is one
-		GameObject page = ui<GameObject>("puzzle_page");
+		GameObject page = MachineUI.puzzle_page;
 		if (page)
 		{
 			puzzle_root.transform.parent = page.transform;
@@ -972,8 +954,8 @@ public static class MachineScene
 			new string[] { "Win 5 coins from the bin." }, reward(grabs: 3));
 		Build.set(coins, "m_amount_of_coin", 5);
 
-		UIButton left = ui<UIButton>("rotate_left_button");
-		UIButton right = ui<UIButton>("rotate_right_button");
+		UIButton left = MachineUI.rotate_left_button;
+		UIButton right = MachineUI.rotate_right_button;
 		ButtonPressMission rotate = mission<ButtonPressMission>("Mission01_RotateView", normal, 1, "Turn the view",
 			new string[] { "Tap both arrows to look", "at the bin from the sides." }, reward(xp: 10));
 		Build.set(rotate,
@@ -1041,10 +1023,10 @@ public static class MachineScene
 		Build.set(line, "m_any_prize_line", true, "m_not_interruptable", true);
 		Build.add<PrizeLinePrerequisite>(line.gameObject, "m_any_prize_line", true, "m_collection_set_tier_minimum", 1);
 
-		ShopItem store_item = ui<ShopItem>("unlockable_shop_item");
+		ShopItem store_item = MachineUI.unlockable_shop_item;
 		if (store_item)
 		{
-			BuyItemMission unlock = mission<BuyItemMission>("Prereq04_BuyUnlocked", prereqs, 4, "Buy " + store_item.name,
+			BuyItemMission unlock = mission<BuyItemMission>("Prereq04_BuyUnlocked", prereqs, 4, "Buy the new item",
 				new string[] { "A new item is in the shop:", "buy it." }, reward(coins: 10));
 			Build.set(unlock, "m_use_specific_shop_item", true, "m_specific_shop_item", store_item, "m_not_interruptable", true);
 			Build.add<StoreItemUnlockedPrerequisite>(unlock.gameObject, "m_shop_that_unlocked", store_item);

@@ -147,7 +147,7 @@ namespace UnityEngine
         {
             var list = new List<Collider>();
             foreach (GameObject go in Host.SceneObjects)
-                if (go && go.active)
+                if (go && go.active && !Runtime.Doomed(go))
                     foreach (Collider c in go.GetComponents<Collider>())
                         if (c.enabled) list.Add(c);
             return list;

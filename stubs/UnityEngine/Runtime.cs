@@ -95,6 +95,7 @@ namespace UnityEngine
 
         // ---- destruction ----
         internal static void QueueDestroy(Object obj) => s_destroy_queue.Add(obj);
+        internal static bool Doomed(GameObject go) => s_destroy_queue.Contains(go); // leaves the physics scene at once
         internal static void FlushDestroyQueue()
         {
             var due = s_destroy_queue.ToList();
