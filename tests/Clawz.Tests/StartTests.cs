@@ -6,13 +6,6 @@ using Xunit;
 // The start as a person runs it: Program.Main with the commands on standard input.
 public class StartTests
 {
-	private static string new_data_dir()
-	{
-		string dir = Path.Combine(Path.GetTempPath(), "clawz-test-" + Guid.NewGuid().ToString("N"));
-		Directory.CreateDirectory(dir);
-		return dir;
-	}
-
 	private static string start(string data_dir, string input)
 	{
 		TextReader stdin = Console.In;
@@ -35,7 +28,7 @@ public class StartTests
 	[Fact]
 	public void first_run_goes_to_the_first_machine_and_later_runs_to_the_main_menu()
 	{
-		string dir = new_data_dir();
+		string dir = Play.new_data_dir();
 		string first = start(dir, "wait 2\nscreen\nquit\n");
 		Assert.Contains("scene: Bedroom", first);
 		Assert.Empty(Host.Errors);
@@ -51,9 +44,7 @@ public class StartTests
 	[Fact]
 	public void main_menu_buttons_bring_in_their_panels_and_quit()
 	{
-		Game game = new Game(new_data_dir());
-		PlayerPrefs.SetString("LoadingScreen::SceneToLoad", "MainScreen");
-		game.command("wait 1");
+		Game game = Play.start("MainScreen");
 		Assert.Equal("", game.command("tap PlayMachineTwoButton"));
 		Assert.Contains("Menu: LockedMessage", game.command("screen"));
 		game.command("tap QuitButton");
@@ -69,7 +60,7 @@ public class StartTests
 	[Fact]
 	public void unknown_commands_and_names_are_reported_and_the_run_goes_on()
 	{
-		string output = start(new_data_dir(), "fly away\ntap NoSuchButton\ntouch NoSuchThing\nwait x\nwait 1\nscreen\n");
+		string output = start(Play.new_data_dir(), "fly away\ntap NoSuchButton\ntouch NoSuchThing\nwait x\nwait 1\nscreen\n");
 		Assert.Contains("unknown command fly", output);
 		Assert.Contains("no control named NoSuchButton", output);
 		Assert.Contains("no object named NoSuchThing", output);

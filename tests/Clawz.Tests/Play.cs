@@ -1,0 +1,34 @@
+using System;
+using System.IO;
+using UnityEngine;
+using Xunit;
+
+// Starts the game as the start does, each time in a data folder of its own.
+public static class Play
+{
+	public static string new_data_dir()
+	{
+		string dir = Path.Combine(Path.GetTempPath(), "clawz-test-" + Guid.NewGuid().ToString("N"));
+		Directory.CreateDirectory(dir);
+		return dir;
+	}
+
+	// the start, going from "Loading" to the scene named (as LoadingScreen reads it), after a second
+	public static Game start(string scene, string data_dir = null)
+	{
+		Game game = new Game(data_dir ?? new_data_dir());
+		PlayerPrefs.SetString("LoadingScreen::SceneToLoad", scene);
+		game.command("wait 1");
+		Assert.Equal(scene, Application.loadedLevelName);
+		return game;
+	}
+
+	// a machine, its mission pop-up dismissed, ready to play
+	public static Game machine(string scene = "Bedroom", string data_dir = null)
+	{
+		Game game = start(scene, data_dir);
+		Assert.Equal("", game.command("tap MissionInfoOkButton"));
+		game.command("wait 3");
+		return game;
+	}
+}
