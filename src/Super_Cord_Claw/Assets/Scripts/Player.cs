@@ -72,7 +72,11 @@ public class Player : MonoBehaviour
 
 	public void update() 
 	{
-		
+		int stored_bonus_xp				= PlayerPrefs.GetInt("scene" + m_current_scene + "::bonus_xp", 0);
+		if (stored_bonus_xp > 0) {
+			gain_xp(stored_bonus_xp, false);
+			PlayerPrefs.SetInt("scene" + m_current_scene + "::bonus_xp", 0);
+		}
 	}
 
 	public bool has_consumables()
@@ -219,12 +223,6 @@ public class Player : MonoBehaviour
 		
 		m_bonus_currency 				= PlayerPrefs.GetInt	("Player::bonus_currency", m_starting_bonus_currency_amounts);
 		m_bonus_display_currency		= m_bonus_currency;
-
-		int stored_bonus_xp				= PlayerPrefs.GetInt("scene" + scene + "::bonus_xp", 0);
-		if (stored_bonus_xp > 0) {
-			gain_xp(stored_bonus_xp, false);
-			PlayerPrefs.SetInt("scene" + scene + "::bonus_xp", 0);
-		}
 	}
 
 	public int gain_xp(float gained_xp, bool can_be_double)
