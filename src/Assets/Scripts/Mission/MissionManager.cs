@@ -529,11 +529,11 @@ public class MissionManager : MonoBehaviour
                 normal_mission_id = m_paused_mission.get_mission_identifier();
                 m_paused_mission.save_instance_data(scene);
             }
-            else if (m_current_mission.is_global_mission())
+            if (m_current_mission.is_global_mission())
             {
                 global_mission_id = m_current_mission.get_mission_identifier();
             }
-            else
+            else if (!m_paused_mission)
             {
                 normal_mission_id = m_current_mission.get_mission_identifier();
             }
