@@ -250,7 +250,7 @@ public class Game
 		return string.Empty;
 	}
 
-	// the scene's name, each panel manager's current panel, the visible texts and the active, enabled controls
+	// the scene's name, each panel manager's current panel, the visible texts and the active, enabled controls (a toggle with its state)
 	public string screen()
 	{
 		StringBuilder panels = new StringBuilder();
@@ -274,7 +274,8 @@ public class Game
 			}
 			if (control_of(go) != null)
 			{
-				controls.Append("  " + go.name + "\n");
+				UIStateToggleBtn toggle = go.GetComponent<UIStateToggleBtn>();
+				controls.Append("  " + go.name + (toggle ? ": " + toggle.StateName : "") + "\n");
 			}
 		}
 		return "scene: " + Application.loadedLevelName + "\n"

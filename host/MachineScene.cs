@@ -789,6 +789,9 @@ public static class MachineScene
 
 		// the camera turns around this point (the bin's middle) when the view is rotated
 		GameObject rotation_point = Build.obj("CameraRotationPoint");
+		// the machine's front glass, between the camera and the bin: hidden while the view turns
+		GameObject glass = Build.obj("MachineGlass", null, 0, 0.5f, -1.0f);
+		Build.add<MeshRenderer>(glass);
 
 		main_object = Build.obj("Main", null, 0, 1.4f, -2.0f);
 		main_object.transform.rotation = Quaternion.Euler(30, 0, 0);
@@ -822,7 +825,7 @@ public static class MachineScene
 			"m_item_weight_definitions", new GameClawz.ItemWeightDefinitions(),
 			"m_joystick_manager", joystick_manager,
 			"m_camera_rotation_point", rotation_point,
-			"m_camera_rotation_objects_to_hide", new GameObject[0],
+			"m_camera_rotation_objects_to_hide", new GameObject[] { glass },
 			"m_how_to_move_animation", hand,
 			"m_prize_box_transform", s_prize_box,
 			"m_list_of_prizes_to_spawn", new ItemBase[] { prize_prefabs[0], prize_prefabs[5] },

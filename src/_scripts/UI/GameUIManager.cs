@@ -727,7 +727,7 @@ public class GameUIManager : UIPanelManager
         unregister_panel_change_delegate(enable_ads, PanelChange.PANEL_QUIT_TO_MAIN);
 
         register_panel_change_delegate(disable_ads, PanelChange.PANEL_MAIN);
-        if (curPanel.name.ToLower().Contains("main"))
+        if (!curPanel || curPanel.name.ToLower().Contains("main"))
         {
             m_ad_banner.SetActiveRecursively(false);
         }
