@@ -545,7 +545,7 @@ public static class MachineScene
 		Build.add<BonusBomb>(bomb_prefab,
 			"m_time_until_explosion", 2.0f,
 			"m_time_bomb_travels", 1.0f,
-			"m_explosion_force", 2.0f,
+			"m_explosion_force", 60.0f,
 			"m_explosion_radius", 1.5f,
 			"m_explosion_lift", 1.0f);
 		Build.prefab(bomb_prefab);

@@ -162,7 +162,7 @@ public class UIBtnChangePanel : UIButton
 	}
 }
 
-// A button with named states: a tap goes to the next state (wrapping), then calls its method.
+// A button with named states: a tap goes to the next state (wrapping), then its input delegates run, then its method.
 public class UIStateToggleBtn : AutoSpriteControlBase
 {
 	public string[] states = { "true", "false" };
@@ -201,9 +201,18 @@ public class UIStateToggleBtn : AutoSpriteControlBase
 		return curStateIndex;
 	}
 
+	// as EZ GUI's toggle: a tap changes the state first, so the input delegates and the method see the new state
+	public override void OnInput(ref POINTER_INFO ptr)
+	{
+		if (controlIsEnabled && ptr.evt == POINTER_INFO.INPUT_EVENT.TAP)
+		{
+			ToggleState();
+		}
+		base.OnInput(ref ptr);
+	}
+
 	protected override void OnTap()
 	{
-		ToggleState();
 		CallMethod(scriptWithMethodToInvoke, methodToInvoke);
 	}
 }
