@@ -22,10 +22,13 @@ public class ShopTests
 		{
 			Player.get_instance().gain_xp(50, false);
 		}
-		for (int i = 0; i < 10; i++)
+		for (int quiet = 0; quiet < 6; quiet++)   // until none comes for 3 s (each waits 2 s)
 		{
 			game.command("wait 0.5");
-			game.command("tap HelpTipOkButton");
+			if (game.command("tap HelpTipOkButton") == "")
+			{
+				quiet = -1;
+			}
 		}
 	}
 
