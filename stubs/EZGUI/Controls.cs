@@ -24,17 +24,9 @@ public abstract class AutoSpriteControlBase : SpriteBase, IUIObject
 
 	public virtual void OnInput(ref POINTER_INFO ptr)
 	{
-		if (!controlIsEnabled)
+		if (!POINTER_INFO.run_delegates(this, inputDelegate, ref ptr))
 		{
 			return;
-		}
-		if (ptr.targetObj == null)
-		{
-			ptr.targetObj = this;
-		}
-		if (inputDelegate != null)
-		{
-			inputDelegate(ref ptr);
 		}
 		if (!controlIsEnabled) // a delegate may have disabled it
 		{
@@ -92,13 +84,9 @@ public abstract class AutoSpriteControlBase : SpriteBase, IUIObject
 
 public class UIButton : AutoSpriteControlBase
 {
-	public enum CONTROL_STATE { NORMAL, OVER, ACTIVE, DISABLED }
-
 	public MonoBehaviour scriptWithMethodToInvoke;
 	public string methodToInvoke = "";
 	protected int m_state;
-
-	public CONTROL_STATE controlState { get { return (CONTROL_STATE)m_state; } }
 
 	public void SetState(int state) { m_state = state; }
 
@@ -170,7 +158,6 @@ public class UIStateToggleBtn : AutoSpriteControlBase
 	public string methodToInvoke = "";
 	protected int curStateIndex;
 
-	public int StateNum { get { return curStateIndex; } }
 	public string StateName { get { return states != null && curStateIndex < states.Length ? states[curStateIndex] : null; } }
 
 	public void SetToggleState(int state)

@@ -12,6 +12,24 @@ public struct POINTER_INFO
 	public IUIObject targetObj;  // the control the pointer is on
 	public bool active;          // the pointer is down
 	public Vector3 devicePos;    // screen position
+
+	// how every control's input begins: nothing when it is disabled, else its input delegates run
+	public static bool run_delegates(IUIObject control, EZInputDelegate input_delegate, ref POINTER_INFO ptr)
+	{
+		if (!control.controlIsEnabled)
+		{
+			return false;
+		}
+		if (ptr.targetObj == null)
+		{
+			ptr.targetObj = control;
+		}
+		if (input_delegate != null)
+		{
+			input_delegate(ref ptr);
+		}
+		return true;
+	}
 }
 
 public delegate void EZInputDelegate(ref POINTER_INFO ptr);

@@ -97,17 +97,9 @@ public class UIScrollList : MonoBehaviour, IUIObject
 
 	public void OnInput(ref POINTER_INFO ptr)
 	{
-		if (!controlIsEnabled)
+		if (!POINTER_INFO.run_delegates(this, inputDelegate, ref ptr))
 		{
 			return;
-		}
-		if (ptr.targetObj == null)
-		{
-			ptr.targetObj = this;
-		}
-		if (inputDelegate != null)
-		{
-			inputDelegate(ref ptr);
 		}
 		if (ptr.evt == POINTER_INFO.INPUT_EVENT.DRAG && ContentExtents > 0)
 		{
@@ -153,17 +145,9 @@ public class UIListItemContainer : MonoBehaviour, IUIListObject
 
 	public void OnInput(ref POINTER_INFO ptr)
 	{
-		if (!controlIsEnabled)
+		if (!POINTER_INFO.run_delegates(this, inputDelegate, ref ptr))
 		{
 			return;
-		}
-		if (ptr.targetObj == null)
-		{
-			ptr.targetObj = this;
-		}
-		if (inputDelegate != null)
-		{
-			inputDelegate(ref ptr);
 		}
 		if (list && ptr.evt == POINTER_INFO.INPUT_EVENT.DRAG)
 		{

@@ -64,14 +64,6 @@ public class SpriteBase : SpriteRoot
 		animating = true;
 	}
 
-	public void PlayAnim(string name)
-	{
-		for (int i = 0; animations != null && i < animations.Length; i++)
-		{
-			if (animations[i] != null && animations[i].name == name) { PlayAnim(i); return; }
-		}
-	}
-
 	public void StopAnim() { animating = false; }
 
 	public bool IsAnimating() { return animating; }
@@ -92,8 +84,6 @@ public class SpriteBase : SpriteRoot
 		}
 		return curAnim;
 	}
-
-	public int GetCurFrame() { return curFrame; }
 
 	public void SetCurFrame(int index)
 	{

@@ -7,7 +7,6 @@ public class AdMobAndroidAdapter : MonoBehaviour
     public bool banner_created { get; private set; }
     public bool banner_hidden { get; private set; }
     public bool ads_removed { get; private set; }
-    public bool banner_shown => banner_created && !banner_hidden && !ads_removed;
 
     void Awake()
     {

@@ -76,7 +76,7 @@ public class HelpTests
 		game.command("wait 5");
 		Assert.Contains("PopUpPanelManager: HelpTip_NOT_MOVED", game.command("screen"));
 		Assert.Equal("", game.command("tap HelpTipOkButton"));
-		Assert.True(SoundManager.get_instance().is_playing(SoundItem.SoundEnum.SOUND_OK));
+		Assert.True(Play.sound_playing(SoundItem.SoundEnum.SOUND_OK));
 		string dismissed = game.command("screen");
 		Assert.Contains("PopUpPanelManager: (none)", dismissed);
 		Assert.DoesNotContain("HelpTipText", dismissed);

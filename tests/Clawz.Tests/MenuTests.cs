@@ -62,7 +62,7 @@ public class MenuTests
 		Assert.Equal(grabs + 5, player.get_current_consumable_count());
 		player.gain_xp(20, false);		// 3 -> 4: 10 mana
 		Assert.Equal(4, player.get_current_level());
-		Assert.True(SoundManager.get_instance().is_playing(SoundItem.SoundEnum.SOUND_LEVEL_UP));
+		Assert.True(Play.sound_playing(SoundItem.SoundEnum.SOUND_LEVEL_UP));
 		game.command("wait 2");
 		Assert.Equal(mana + 10, bonus.get_current_display_mana());
 

@@ -1,5 +1,7 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -30,5 +32,21 @@ public static class Play
 		Assert.Equal("", game.command("tap MissionInfoOkButton"));
 		game.command("wait 3");
 		return game;
+	}
+
+	// whether the SoundManager is playing that sound now (its own state, read as it is kept)
+	public static bool sound_playing(SoundItem.SoundEnum sound)
+	{
+		SoundManager manager = SoundManager.get_instance();
+		var playing = (Dictionary<SoundItem, float>)typeof(SoundManager)
+			.GetField("m_playing_sounds", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(manager);
+		foreach (KeyValuePair<SoundItem, float> sound_item in playing)
+		{
+			if (sound_item.Key.get_sound() == sound && Time.time < sound_item.Value)
+			{
+				return true;
+			}
+		}
+		return false;
 	}
 }

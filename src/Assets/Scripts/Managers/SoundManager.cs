@@ -56,13 +56,6 @@ public class SoundManager : MonoBehaviour
 		}
 	}
 	
-	public bool is_playing(SoundItem.SoundEnum sound)
-	{
-		SoundItem item = find_sound_item(sound);
-		float end_time;
-		return item && m_playing_sounds.TryGetValue(item, out end_time) && Time.time < end_time;
-	}
-	
 	public bool is_sound_on() { return m_sound_on; }
 	public bool is_music_on() { return m_music_on; }
 	
