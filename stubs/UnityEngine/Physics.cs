@@ -219,7 +219,8 @@ namespace UnityEngine
                         Vector3 clo = cb.min, chi = cb.max;
                         if (!(lo.x < chi.x && hi.x > clo.x && lo.z < chi.z && hi.z > clo.z)) continue;
                         float top = chi.y;
-                        if (bottom >= top - 1e-3f && bottom + move.y < top && top > top_found) top_found = top;
+                        // above it, or sunk into it by less than half (placed there, turned): lands on its top
+                        if ((bottom >= top - 1e-3f || b.center.y >= top) && bottom + move.y < top && top > top_found) top_found = top;
                     }
                     if (top_found > float.NegativeInfinity) { move.y = top_found - bottom; v = Vector3.zero; }
                 }
