@@ -91,9 +91,7 @@ public class UIScrollList : MonoBehaviour, IUIObject
 		return index >= 0 && index < Items.Count ? Items[index] : null;
 	}
 
-	public void SetInputDelegate(EZInputDelegate del) { inputDelegate = del; }
 	public void AddInputDelegate(EZInputDelegate del) { inputDelegate += del; }
-	public void RemoveInputDelegate(EZInputDelegate del) { inputDelegate -= del; }
 
 	public void OnInput(ref POINTER_INFO ptr)
 	{
@@ -139,9 +137,7 @@ public class UIListItemContainer : MonoBehaviour, IUIListObject
 	// EZ GUI fits the item's collider around its children; nothing here is hit-tested by shape
 	public void UpdateCollider() { }
 
-	public void SetInputDelegate(EZInputDelegate del) { inputDelegate = del; }
 	public void AddInputDelegate(EZInputDelegate del) { inputDelegate += del; }
-	public void RemoveInputDelegate(EZInputDelegate del) { inputDelegate -= del; }
 
 	public void OnInput(ref POINTER_INFO ptr)
 	{

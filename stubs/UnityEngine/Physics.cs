@@ -229,7 +229,7 @@ namespace UnityEngine
             }
 
             // ---- triggers: enter once, stay each step, exit on separation; sent to both objects ----
-            colliders = LiveColliders();
+            // (the same colliders: no script has run since they were gathered, only bodies moved)
             var bounds = colliders.Select(c => c.bounds).ToArray();
             var now = new List<(Collider, Collider)>();   // in a stable order
             for (int i = 0; i < colliders.Count; i++)
