@@ -99,7 +99,7 @@ public class UIActionBtn : UIButton
 }
 
 // A button that changes the panel shown by a panel manager (its own panelManager, or the nearest one
-// above it), then calls its method.
+// above it), then runs its input delegates and calls its method.
 public class UIBtnChangePanel : UIButton
 {
 	public enum ChangeType { BringIn, BringInImmediate, Dismiss, DismissImmediate, Toggle, Forward, Back, MANAGER }
@@ -108,7 +108,17 @@ public class UIBtnChangePanel : UIButton
 	public string panel = "";
 	public ChangeType changeType = ChangeType.BringIn;
 
-	protected override void OnTap()
+	// a tap changes the panel first, so what its input delegates do to the panel's controls holds
+	public override void OnInput(ref POINTER_INFO ptr)
+	{
+		if (controlIsEnabled && ptr.evt == POINTER_INFO.INPUT_EVENT.TAP)
+		{
+			ChangePanel();
+		}
+		base.OnInput(ref ptr);
+	}
+
+	private void ChangePanel()
 	{
 		UIPanelManager manager = panelManager;
 		for (Transform t = transform.parent; !manager && t; t = t.parent)
@@ -146,7 +156,6 @@ public class UIBtnChangePanel : UIButton
 					break;
 			}
 		}
-		base.OnTap();
 	}
 }
 

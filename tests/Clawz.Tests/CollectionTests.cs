@@ -88,9 +88,11 @@ public class CollectionTests
 		play(8);
 		Assert.Contains("GameUIManager: PrizesPanel", game.command("screen"));
 
-		// a set not complete can't be traded in
+		// a set not complete can't be traded in: its dialog offers no Trade button
 		Assert.Equal("", game.command("tap TradeButtonLocked(Clone)"));
-		Assert.Contains("TradeConfirmText: Can't trade in Sweets\\n5 grabs.", game.command("screen"));
+		string refusal = game.command("screen");
+		Assert.Contains("TradeConfirmText: Can't trade in Sweets\\n5 grabs.", refusal);
+		Assert.Equal(0, count(refusal, "TradeConfirmButton"));
 		game.command("tap TradeCancelButton");
 
 		// the Toys: confirm shows the reward of its first trade-in level, then gives it
