@@ -1012,7 +1012,7 @@ public static class MachineScene
 
 		BonusUsedMission magnet = mission<BonusUsedMission>("Prereq01_UseMagnet", prereqs, 1, "Use the magnet",
 			new string[] { "The magnet claw is unlocked:", "use it once." }, reward(mana: 10));
-		Build.set(magnet, "m_bonus_type", BonusManager.BonusTypes.BONUS_MAGNET_CLAW, "m_num_times", 1, "m_increment_count_on_finish", true,
+		Build.set(magnet, "m_bonus_type", BonusManager.BonusTypes.BONUS_MAGNET_CLAW, "m_num_times", 1, "m_increment_count_on_finish", false,
 			"m_not_interruptable", true);
 		Build.add<BonusUnlockedPrerequisite>(magnet.gameObject, "m_bonus_that_needs_to_be_unlocked", power_bonuses[(int)BonusManager.BonusTypes.BONUS_MAGNET_CLAW]);
 

@@ -64,7 +64,8 @@ namespace UnityEngine
                 case WaitForSeconds w: c.m_wait = Wait.Seconds; c.m_until = Time.s_now + w.m_Seconds; break;
                 case WaitForFixedUpdate: c.m_wait = Wait.Fixed; c.m_frame = 0; break;
                 case WaitForEndOfFrame: c.m_wait = Wait.EndOfFrame; c.m_frame = 0; break;
-                case Coroutine inner: c.m_wait = inner.m_done ? Wait.Frame : Wait.Nested; c.m_on = inner; break;
+                case Coroutine inner when inner.m_done: Advance(c); return;   // finished already: goes on at once, as in Unity
+                case Coroutine inner: c.m_wait = Wait.Nested; c.m_on = inner; break;
                 case AsyncOperation op: c.m_wait = Wait.Operation; c.m_on = op; break;
                 default: c.m_wait = Wait.Frame; break;
             }

@@ -92,11 +92,15 @@ public class MenuTests
 		game.command("tap OptionsDoneButton");
 		Assert.False(SoundManager.get_instance().is_sound_on());
 
-		// back from the background two hours later: 8 grabs, capped at 20, to the live player
+		// back from the background two hours later: 8 grabs, capped at 20, to the live player; in the background
+		// the game itself does not run (no mana regenerated)
+		int mana = BonusManager.get_instance().get_current_display_mana();
 		game.command("pause");
+		game.command("wait 40");
 		move_back("scene0::last_logoff", 2);
 		game.command("resume");
 		Assert.Equal(20, player.get_current_consumable_count());
+		Assert.Equal(mana, BonusManager.get_instance().get_current_display_mana());
 		player.decrement_current_consumable(15);
 		game.command("quit");
 
@@ -176,6 +180,7 @@ public class MenuTests
 		game.command("wait 2");
 		Assert.Equal(4, Player.get_instance().get_current_level());	// 5 + 10 + 20 XP, 15 over
 		Assert.Equal(15, Player.get_instance().get_current_xp());
+		game.command("tap MissionInfoOkButton");
 		game.command("wait 21");
 		Assert.Equal("4", text(game, "LevelText"));
 		Assert.Equal("Visit the shop", text(game, "MissionText"));	// level 4's mission interrupts

@@ -1,4 +1,5 @@
 using System;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -114,6 +115,70 @@ public class MissionTests
 		Assert.Equal(xp >= to_next ? level + 1 : level, Player.get_instance().get_current_level());
 		Assert.Equal("Win 5 coins", text("MissionText"));
 		Assert.Equal("2/5", text("MissionProgressText"));
+		Assert.Empty(Host.Errors);
+	}
+
+	// the state-change handlers registered on a mission (the MissionManager's, once per start)
+	private static int handlers(Mission mission)
+	{
+		Delegate handler = (Delegate)typeof(Mission).GetField("m_state_change_handler", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(mission);
+		return handler == null ? 0 : handler.GetInvocationList().Length;
+	}
+
+	// runs until no help tip comes for 3 s (each waits 2 s)
+	private void dismiss_tips()
+	{
+		for (int quiet = 0; quiet < 6; quiet++)
+		{
+			game.command("wait 0.5");
+			if (game.command("tap HelpTipOkButton") == "")
+			{
+				quiet = -1;
+			}
+		}
+	}
+
+	[Fact]
+	public void a_reward_that_levels_up_starts_use_the_magnet_once_and_only_the_magnet_completes_it()
+	{
+		game = Play.machine();
+		win_an_item();
+		Player.get_instance().change_current_bonus_currency(5, false, true);
+		game.command("wait 2");
+		game.command("tap MissionCompleteOkButton");
+		game.command("wait 1");
+		Player.get_instance().gain_xp(5, false);   // level 2
+		dismiss_tips();
+
+		// "Turn the view" done; its 10 XP reach level 3, where the magnet claw's mission interrupts
+		game.command("tap RotateLeftButton");
+		game.command("wait 3");
+		game.command("tap RotateRightButton");
+		game.command("wait 3");
+		Assert.Equal("", game.command("tap MissionCompleteOkButton"));
+		dismiss_tips();
+		Mission magnet = MissionManager.get_instance().get_current_mission();
+		Assert.Equal(3, Player.get_instance().get_current_level());
+		Assert.Equal("Use the magnet", text("MissionText"));
+		Assert.Equal(1, handlers(magnet));
+
+		// a plain grab is no use of the magnet
+		game.command("drag 150 0 1");
+		game.command("tap GrabButton");
+		game.command("wait 15");
+		Assert.Equal("0%", text("MissionProgressText"));
+
+		// the magnet claw completes it once; OK pays its 10 mana and leaves nothing registered on it
+		Assert.Equal("", game.command("tap PowerMagnetClaw"));
+		game.command("wait 2");
+		Assert.Contains("PopUpPanelManager: MissionCompletePanel", game.command("screen"));
+		Assert.Equal("100%", text("MissionProgressText"));
+		int mana = BonusManager.get_instance().get_current_display_mana();
+		game.command("tap MissionCompleteOkButton");
+		game.command("wait 2");
+		Assert.Equal(mana + 10, BonusManager.get_instance().get_current_display_mana());
+		Assert.NotEqual(magnet, MissionManager.get_instance().get_current_mission());
+		Assert.Equal(0, handlers(magnet));
 		Assert.Empty(Host.Errors);
 	}
 
