@@ -125,19 +125,6 @@ public class MissionTests
 		return handler == null ? 0 : handler.GetInvocationList().Length;
 	}
 
-	// runs until no help tip comes for 3 s (each waits 2 s)
-	private void dismiss_tips()
-	{
-		for (int quiet = 0; quiet < 6; quiet++)
-		{
-			game.command("wait 0.5");
-			if (game.command("tap HelpTipOkButton") == "")
-			{
-				quiet = -1;
-			}
-		}
-	}
-
 	[Fact]
 	public void a_reward_that_levels_up_starts_use_the_magnet_once_and_only_the_magnet_completes_it()
 	{
@@ -148,7 +135,7 @@ public class MissionTests
 		game.command("tap MissionCompleteOkButton");
 		game.command("wait 1");
 		Player.get_instance().gain_xp(5, false);   // level 2
-		dismiss_tips();
+		Play.dismiss_tips(game);
 
 		// "Turn the view" done; its 10 XP reach level 3, where the magnet claw's mission interrupts
 		game.command("tap RotateLeftButton");
@@ -156,7 +143,7 @@ public class MissionTests
 		game.command("tap RotateRightButton");
 		game.command("wait 3");
 		Assert.Equal("", game.command("tap MissionCompleteOkButton"));
-		dismiss_tips();
+		Play.dismiss_tips(game);
 		Mission magnet = MissionManager.get_instance().get_current_mission();
 		Assert.Equal(3, Player.get_instance().get_current_level());
 		Assert.Equal("Use the magnet", text("MissionText"));

@@ -34,6 +34,19 @@ public static class Play
 		return game;
 	}
 
+	// taps each help tip away until none comes for 3 s (each waits 2 s)
+	public static void dismiss_tips(Game game)
+	{
+		for (int quiet = 0; quiet < 6; quiet++)
+		{
+			game.command("wait 0.5");
+			if (game.command("tap HelpTipOkButton") == "")
+			{
+				quiet = -1;
+			}
+		}
+	}
+
 	// whether the SoundManager is playing that sound now (its own state, read as it is kept)
 	public static bool sound_playing(SoundItem.SoundEnum sound)
 	{

@@ -93,15 +93,7 @@ public class PowerTests
 		{
 			player.gain_xp(50, false);
 		}
-		// the level-up help tips, one after the other, until none comes for 3 s (each waits 2 s)
-		for (int quiet = 0; quiet < 6; quiet++)
-		{
-			game.command("wait 0.5");
-			if (game.command("tap HelpTipOkButton") == "")
-			{
-				quiet = -1;
-			}
-		}
+		Play.dismiss_tips(game);   // the level-up help tips, one after the other
 		Spawner.get_instance().spawn_special_item(0, false);   // blue
 		game.command("wait 2");
 		int before = mana(game);

@@ -22,14 +22,7 @@ public class ShopTests
 		{
 			Player.get_instance().gain_xp(50, false);
 		}
-		for (int quiet = 0; quiet < 6; quiet++)   // until none comes for 3 s (each waits 2 s)
-		{
-			game.command("wait 0.5");
-			if (game.command("tap HelpTipOkButton") == "")
-			{
-				quiet = -1;
-			}
-		}
+		Play.dismiss_tips(game);
 	}
 
 	[Fact]
