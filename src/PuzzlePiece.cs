@@ -92,7 +92,7 @@ public class PuzzlePiece : MonoBehaviour {
 			Debug.LogError("Puzzle piece " + gameObject.name + " has no item base connected to it.");
 		}
 
-		if(index != m_item_base.get_item_identifier()) {
+		if(m_item_base && index != m_item_base.get_item_identifier()) {
 			Debug.LogError("Puzzle piece " + gameObject.name + " has mismatched index (" + index + " - " + m_item_base.get_item_identifier() + ").");
 		}
 

@@ -51,7 +51,7 @@ public class WelcomeScreen : MonoBehaviour {
             }
 
             float time_diff_in_seconds = TimeHelper.get_time_difference_in_seconds(last_logoff_time);
-            float one_consumable_offline_time_in_unit = PlayerPrefs.GetFloat(persistent_previous_logoff_time_key_prefix + "consumable_offline_regen_rate", GameBase.get_default_offline_time_per_consumable());
+            float one_consumable_offline_time_in_unit = PlayerPrefs.GetFloat("scene_" + machine_index + "::consumable_offline_regen_rate", GameBase.get_default_offline_time_per_consumable());
             float one_consumable_offline_time_in_seconds = GameBase.calculate_consumable_rate_in_seconds(one_consumable_offline_time_in_unit, GameBase.get_offline_time_unit());
             int consumables_regened = Mathf.Max(0, (int)(time_diff_in_seconds / one_consumable_offline_time_in_seconds));
 
@@ -63,7 +63,7 @@ public class WelcomeScreen : MonoBehaviour {
                 PlayerPrefs.SetInt(persistent_previous_logoff_time_key_prefix + "m_current_consumable_count", prefs_current_consumable_count);
             }
 
-            total_current_regenerated_consumables_value += prefs_current_consumable_count;
+            total_current_regenerated_consumables_value += Mathf.Max(0, prefs_current_consumable_count);
             total_consumables_over_all += max_consumable_count;
         
             // update previous logoff time for the next time this is run with the same persistent key

@@ -195,7 +195,7 @@ public class LevelManager: MonoBehaviour
 	
 	private void display_store_item_unlocked(int level)
 	{
-		if (m_level_items_unlock != null)
+		if (m_level_items_unlock != null && MathHelper.within(level - 1, 0, m_level_items_unlock.Length))
 		{
 			switch (m_level_items_unlock[level - 1])
 			{

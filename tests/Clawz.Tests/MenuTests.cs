@@ -120,6 +120,26 @@ public class MenuTests
 	}
 
 	[Fact]
+	public void the_welcome_screen_adds_grabs_at_the_rate_it_shows_and_counts_an_unplayed_machine_from_none()
+	{
+		string dir = Play.new_data_dir();
+		Game game = Play.machine("Bedroom", dir);
+		Player player = Player.get_instance();
+		player.gain_xp(65, false);							// level 5 unlocks the Space machine
+		player.decrement_current_consumable(15);
+		Assert.Equal(5, player.get_current_consumable_count());
+		game.command("quit");
+
+		// a grab every 30 minutes offline, two hours away: 4 grabs to the Bedroom, none counted for Space
+		PlayerPrefs.SetFloat("scene_0::consumable_offline_regen_rate", 30);
+		move_back("scene0::last_logoff", 2);
+		game = Play.start("MainScreen", dir);
+		Assert.Equal("Not: 1 grab every 30 minutes", text(game, "WelcomeOfflineRateText"));
+		Assert.Equal("9/40", text(game, "WelcomeGrabsText"));
+		Assert.Empty(Host.Errors);
+	}
+
+	[Fact]
 	public void the_daily_streak_counts_days_in_a_row_and_pays_each_days_bonus()
 	{
 		string dir = Play.new_data_dir();

@@ -80,10 +80,17 @@ public class MissionTests
 		win_an_item();
 		Player.get_instance().change_current_bonus_currency(2, false, true);
 
-		// 150 coins meet "Spend your coins": at the next check (every 20 s) it interrupts "Win 5 coins"
+		// 150 coins meet "Spend your coins": at the next check (every 20 s) it interrupts "Win 5 coins", its text
+		// animated; the prizes opened meanwhile end the animation
 		Player.get_instance().change_current_bonus_currency(150, false, false);
-		game.command("wait 21");
+		game.command("wait 14");
 		Assert.Equal("Spend your coins", text("MissionText"));
+		Assert.True(GameObject.Find("NewMissionSprite").renderer.enabled);
+		game.command("tap HUDButton");
+		game.command("tap PrizesButton");
+		game.command("tap PrizesBackButton");
+		game.command("wait 7");
+		Assert.False(GameObject.Find("NewMissionSprite").renderer.enabled);
 
 		// it is saved as the current mission, with the sequence's paused under it
 		game.command("quit");

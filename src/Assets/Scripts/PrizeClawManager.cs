@@ -582,6 +582,7 @@ public class PrizeClawManager : MonoBehaviour
         {
             m_moving = MovementEnum.MOVE_NONE;
             activate_event(ClawEventEnum.CLAW_RETURNED);
+            return;
         }
 
         Vector3 new_pos;
@@ -971,7 +972,7 @@ public class PrizeClawManager : MonoBehaviour
             else
             {
                 // undroppable grabs, don't allow it to drop
-                if(m_times_grabbed >= m_number_of_undroppable_grabs)
+                if(m_times_grabbed > m_number_of_undroppable_grabs)
                 {
                     m_current_claw.play_drop_prize(false);
                 

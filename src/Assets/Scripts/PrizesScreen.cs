@@ -381,7 +381,9 @@ public class PrizesScreen : MonoBehaviour {
 					ForceDeactivate bg_text = collection_set_bg_panel.GetComponentInChildren<ForceDeactivate>();
 					bg_text.stay_disabled = true;
 					bg_text.gameObject.active = false;
-					tier_text.text = string.Empty;
+					if(tier_text) {
+						tier_text.text = string.Empty;
+					}
 					
 					SpriteBase tier_pip = Instantiate(m_max_tier_text_prefab) as SpriteBase;
 					uilic.MakeChild(tier_pip.gameObject);
@@ -529,30 +531,30 @@ public class PrizesScreen : MonoBehaviour {
 			if(blinks_phase < total_time_for_all_blinks && blink_phase < m_arrow_blink_time) {
 				
 				foreach(GameObject go in m_arrows){
-					go.SetActiveRecursively(true);
+					if(go) go.SetActiveRecursively(true);
 				}
 				
 				if(blink_phase < m_arrow_blink_fade_time) {
 					Color alpha_color = new Color(ratio, ratio, ratio, blink_phase / m_arrow_blink_fade_time * ratio);
 					foreach(GameObject go in m_arrows) {
-						go.renderer.material.color = alpha_color;
+						if(go) go.renderer.material.color = alpha_color;
 					}
 				}
 				else if(blink_phase >= m_arrow_blink_time - m_arrow_blink_fade_time) {
 					Color alpha_color = new Color(ratio, ratio, ratio, (m_arrow_blink_time - blink_phase) / m_arrow_blink_fade_time * ratio);
 					foreach(GameObject go in m_arrows) {
-						go.renderer.material.color = alpha_color;
+						if(go) go.renderer.material.color = alpha_color;
 					}
 				}
 				else {
 					foreach(GameObject go in m_arrows) {
-						go.renderer.material.color = Color.gray;
+						if(go) go.renderer.material.color = Color.gray;
 					}
 				}
 			}
 			else{
 				foreach(GameObject go in m_arrows){
-					go.SetActiveRecursively(false);
+					if(go) go.SetActiveRecursively(false);
 				}
 			}
 		}

@@ -64,7 +64,7 @@ public class PersistantAndroidHelper : MonoBehaviour
 
             float time_elapsed = TimeHelper.get_time_difference_in_seconds(last_logout_time);
 
-            float consumable_regen_rate = PlayerPrefs.GetFloat("scene" + scene_id + "::consumable_offline_regen_rate", GameBase.get_default_offline_time_per_consumable());
+            float consumable_regen_rate = PlayerPrefs.GetFloat("scene_" + scene_id + "::consumable_offline_regen_rate", GameBase.get_default_offline_time_per_consumable());
 
             consumable_regen_rate = GameBase.calculate_consumable_rate_in_seconds(consumable_regen_rate, GameBase.get_offline_time_unit());
             int num_of_consumables_gained = Mathf.Max(0, (int)(time_elapsed / consumable_regen_rate));

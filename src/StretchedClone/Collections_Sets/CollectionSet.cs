@@ -342,7 +342,7 @@ public class CollectionSet : MonoBehaviour,  IEnumerable {
 		}
 		else
 		{
-			rarity_enumerator_instance.Reset();
+			rarity_enumerator_instance = new RarityEnumerator(this);
 		}
 		return rarity_enumerator_instance;
 	}

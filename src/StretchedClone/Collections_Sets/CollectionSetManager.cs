@@ -183,6 +183,7 @@ public class CollectionSetManager : MonoBehaviour {
 	
 	private CollectionSet find_random_collection_set(bool light_only) {
 		int col_set_index = UnityEngine.Random.Range( 0, m_collection_sets.Length );
+		light_only = light_only && System.Array.Exists(m_collection_sets, set => set.is_light());
 		
 		while(light_only && !m_collection_sets[col_set_index].is_light()){
 			col_set_index = UnityEngine.Random.Range( 0, m_collection_sets.Length );

@@ -530,7 +530,7 @@ public class BonusManager : MonoBehaviour
 	{
 		if ((bool)m_bonus_progress_bar)
 		{
-			float fraction = Mathf.Min(current_mana, 100f) / 100f;
+			float fraction = current_mana / get_max_display_mana();
 			m_bonus_progress_bar.Value = Mathf.Min(fraction, 1f);
 		}
 	}
@@ -964,7 +964,6 @@ public class BonusManager : MonoBehaviour
 
 	private void laser_sight_bonus_init()
 	{
-		MessageManager.display_message_static(MessageManager.MessageTypes.MSG_BONUS_LASER_POWER_USED);
 		if ((bool)m_prize_claw_manager_ref)
 		{
 			m_prize_claw_manager_ref.register_claw_event_handler(disable_laser_sight, PrizeClawManager.ClawEventEnum.CLAW_LOWERING);
@@ -988,6 +987,7 @@ public class BonusManager : MonoBehaviour
 	private void laser_sight_bonus_logic()
 	{
 		m_power_unlocked_used = true;
+		MessageManager.display_message_static(MessageManager.MessageTypes.MSG_BONUS_LASER_POWER_USED);
 		if ((bool)m_laser)
 		{
 			m_laser.set_laser_enabled(true);

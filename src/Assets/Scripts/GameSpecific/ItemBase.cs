@@ -367,6 +367,8 @@ public class ItemBase : MonoBehaviour
             t += Time.fixedDeltaTime / m_scale_over_time_duration;
         }
 
+        if (!m_scaling_canceled)
+            transform.localScale = m_scale_over_time_end;
         m_scaling_canceled = false;
         m_scale_over_time_running = false;
     }

@@ -23,6 +23,7 @@ public class MissionManager : MonoBehaviour
     private bool m_arrow_tutorial_showing; 
     private bool m_pulsating;
     private Vector3 m_pulsating_base_scale;
+    private GameObject m_pulsating_object;
     private int m_loaded_instance_data_version;
     
     // Use this for initialization
@@ -771,6 +772,12 @@ public class MissionManager : MonoBehaviour
         GameObject tutorial_target_obj = m_current_mission.getTutorialArrowPulsateObject();
         if (tutorial_target_obj)
         {
+            StopCoroutine("StartPulsatingTutorialObjectCoroutine");
+            if (m_pulsating_object)
+            {
+                m_pulsating_object.transform.localScale = m_pulsating_base_scale;
+            }
+            m_pulsating_object = tutorial_target_obj;
             m_pulsating_base_scale = tutorial_target_obj.transform.localScale;
             m_pulsating = true;
             StartCoroutine("StartPulsatingTutorialObjectCoroutine");

@@ -316,7 +316,7 @@ public class LevelUpHUD: MonoBehaviour
 			GameObject.Destroy(m_current_bonus_sprite[1]);
 		}
 		
-		if (sprite)
+		if (sprite && m_bonus_icon)
 		{
 			for(int i = 0; i < m_current_bonus_sprite.Length; i++)
 			{

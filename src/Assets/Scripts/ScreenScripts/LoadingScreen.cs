@@ -104,7 +104,7 @@ public class LoadingScreen: MonoBehaviour
 			}
 			current_line_length++;
 		}
-		if (current_line_length + str.Length - latest_new_line_check_point > MAX_LINE_LENGTH)
+		if (current_line_length > MAX_LINE_LENGTH)
 		{
 			output += '\n';
 			latest_new_line_check_point++;

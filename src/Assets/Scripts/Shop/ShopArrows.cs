@@ -48,6 +48,11 @@ public class ShopArrows : MonoBehaviour {
 	
 	#region scrolling
 	bool m_scroll_to_position_lerped_locked = false;
+	// a scroll stops with this object: let the next one run
+	void OnDisable()
+	{
+		m_scroll_to_position_lerped_locked = false;
+	}
 	IEnumerator scroll_to_position_lerped(float amount_of_time, float scroll_to_pos)
 	{
 		if(m_scroll_to_position_lerped_locked){

@@ -45,6 +45,7 @@ public class ShopHelp : MonoBehaviour {
 			//Set Visible
 			m_forceDeactivate.stay_disabled = false;
 			m_forceDeactivate.gameObject.active = true;
+			StopAllCoroutines();
 			StartCoroutine(waitToDie());
 		}
 	}

@@ -89,6 +89,10 @@ public class MissionHUD : MonoBehaviour
 	{
 		// Wait till mission HUD's parent panel is active to show new mission beginnings
 		yield return StartCoroutine(GameUIManager.get_instance().wait_until_main_panel_is_active());
+		while( m_animate_new_mission_text_coroutine_lock )
+		{
+			yield return new WaitForEndOfFrame();
+		}
 		if( m_animate_new_mission_text_coroutine_lock )
 		{
 			Debug.LogWarning( "attempting to animate mission text with more than one coroutine" );
@@ -139,6 +143,18 @@ public class MissionHUD : MonoBehaviour
 				yield return new WaitForEndOfFrame();
 			}
 
+			m_new_mission_sprite.renderer.enabled = false;
+			m_new_mission_sprite.Animating = false;
+			m_mission_text_mesh.transform.localScale = Vector3.one;
+			m_animate_new_mission_text_coroutine_lock = false;
+		}
+	}
+
+	// an animation stops with this object: end it as it would have ended
+	void OnDisable()
+	{
+		if (m_animate_new_mission_text_coroutine_lock)
+		{
 			m_new_mission_sprite.renderer.enabled = false;
 			m_new_mission_sprite.Animating = false;
 			m_mission_text_mesh.transform.localScale = Vector3.one;

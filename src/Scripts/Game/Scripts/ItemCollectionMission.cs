@@ -121,7 +121,7 @@ public class ItemCollectionMission : Mission
                 return "" + m_num_collected[0] + "/" + m_num_to_collect;
 
             case ItemCollectionMissionType.COLLECT_SEQUENCE:
-                return "" + (m_num_collected[0] + (m_num_to_collect * m_num_collected[1])) + "/" + (m_num_collected.Length * m_num_to_collect);
+                return "" + (m_num_collected[0] + (m_items.Length * m_num_collected[1])) + "/" + (m_items.Length * m_num_to_collect);
         }
 
         return base.get_progress_text();
@@ -152,7 +152,7 @@ public class ItemCollectionMission : Mission
                 break;
 
             case ItemCollectionMissionType.COLLECT_SEQUENCE:
-                set_progress((float)(m_num_collected[0] + (m_num_to_collect * m_num_collected[1])) / (m_num_collected.Length * m_num_to_collect));
+                set_progress((float)(m_num_collected[0] + (m_items.Length * m_num_collected[1])) / (m_items.Length * m_num_to_collect));
                 break;
         }
     }

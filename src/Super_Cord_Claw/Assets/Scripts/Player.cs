@@ -243,6 +243,7 @@ public class Player : MonoBehaviour
 		
 		if (m_level_manager == null) {
 			Debug.LogError("LevelManager not set up properly");
+			s_gained_xp_guard = false;
 			return 0;
 		}
 		

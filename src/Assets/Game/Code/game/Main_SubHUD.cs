@@ -142,6 +142,7 @@ public class MainSubHUDManager : UIPanelManager {
 		//else start counting to hide again
 		else
 		{
+			StopCoroutine("wait_for_hud_hide");
 			StartCoroutine("wait_for_hud_hide", time);
 		}
 	}

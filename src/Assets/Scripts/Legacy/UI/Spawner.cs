@@ -413,7 +413,7 @@ public class Spawner : MonoBehaviour
         }
         BinaryWriter writer = new BinaryWriter(File.Create(file_path));
         writer.Write(FILE_VERSION_NUMBER);      // version number
-        int size = m_instantiated_objects.Count;
+        int size = System.Linq.Enumerable.Count(m_instantiated_objects, item => item);
         writer.Write(size);	                    // number of items in file
         foreach (ItemBase item in m_instantiated_objects)
         {
@@ -439,7 +439,7 @@ public class Spawner : MonoBehaviour
         {
             return;
         }
-        BinaryReader reader = new BinaryReader(File.Open(file_path, FileMode.Open));
+        using BinaryReader reader = new BinaryReader(File.Open(file_path, FileMode.Open));
         int version_number = reader.ReadInt32();
         if (version_number != FILE_VERSION_NUMBER)
         {
@@ -525,7 +525,7 @@ public class Spawner : MonoBehaviour
         {
             return false;
         }
-        BinaryReader reader = new BinaryReader(File.Open(file_path, FileMode.Open));
+        using BinaryReader reader = new BinaryReader(File.Open(file_path, FileMode.Open));
         int version_number = reader.ReadInt32();
         if (version_number != FILE_VERSION_NUMBER)
         {

@@ -76,6 +76,7 @@ public class TimerItem : MonoBehaviour
                 base.transform.localPosition = Vector3.Lerp(start, this.m_target, t);
                 t += Time.fixedDeltaTime / this.m_timer_lerp_time;
             }
+            base.transform.localPosition = this.m_target;
             this.m_move_timer_coroutine_running = false;
         }
         else
