@@ -70,12 +70,12 @@ public class PrizesScreen : MonoBehaviour {
 																						= true;
 	private Vector3							m_accelerometer_base_state						=  Vector3.down;
 
-	public void init(GameUIManager guipm) {
+	public void init(GameUIManager gui_mgr) {
 		if(m_gui_camera == null) {
 			Debug.LogError("GUI camera not set up yet");
 		}
 		
-		m_game_ui_manager = guipm;
+		m_game_ui_manager = gui_mgr;
 		if (m_game_ui_manager == null) {
 			Debug.LogError("Panel Manager does not exist!");
 		}
@@ -371,9 +371,9 @@ public class PrizesScreen : MonoBehaviour {
 		}
 		
 		collection_set.register_trade_in_level_changed_handler((new_level) => {
-			SoundManager sm = SoundManager.get_instance();
-			if(sm) {
-				sm.play_sound(global::SoundItem.SoundEnum.SOUND_TRADE_IN_COLLECTION);
+			SoundManager sound_mgr = SoundManager.get_instance();
+			if(sound_mgr) {
+				sound_mgr.play_sound(global::SoundItem.SoundEnum.SOUND_TRADE_IN_COLLECTION);
 			}
 			TextMesh tier_text = collection_set_bg_panel.GetComponentInChildren<TextMesh>();
 			if(collection_set.get_max_trade_in_level() > 1) {
@@ -385,14 +385,14 @@ public class PrizesScreen : MonoBehaviour {
 						tier_text.text = string.Empty;
 					}
 					
-					SpriteBase tier_pip = Instantiate(m_max_tier_text_prefab) as SpriteBase;
-					uilic.MakeChild(tier_pip.gameObject);
-					tier_pip.transform.localRotation = TEXT_LOCAL_ROTATION;
-					tier_pip.transform.localPosition = TIER_COUNT_LOCAL_POSITION;
+					SpriteBase max_tier_text = Instantiate(m_max_tier_text_prefab) as SpriteBase;
+					uilic.MakeChild(max_tier_text.gameObject);
+					max_tier_text.transform.localRotation = TEXT_LOCAL_ROTATION;
+					max_tier_text.transform.localPosition = TIER_COUNT_LOCAL_POSITION;
 					
 					GameUIManager gui_manager = GameUIManager.get_instance();
 					if(gui_manager) {
-						gui_manager.pulsate_text(tier_pip.transform, m_pulsate_tier_text_data_set);
+						gui_manager.pulsate_text(max_tier_text.transform, m_pulsate_tier_text_data_set);
 					}
 				}
 				else {
@@ -604,8 +604,8 @@ public class PrizesScreen : MonoBehaviour {
 		return m_CanJump;
 	}
 	
-	public void setCanJump (bool tact) {
-		m_CanJump = tact;
+	public void setCanJump (bool can_jump) {
+		m_CanJump = can_jump;
 	}
 	
 	public void pulstate_current_trade_button() {
@@ -619,26 +619,26 @@ public class PrizesScreen : MonoBehaviour {
 	
 	private IEnumerator pulsate_current_trade_button_coroutine() {
 		if(m_pulsating_current_trade_button) {
-			float m_scale_over_time_duration = 0.4f;
-			GameObject pBtn =  m_trade_in_collection_buttons[m_index_of_collection_set_to_show].gameObject;
+			float scale_over_time_duration = 0.4f;
+			GameObject trade_btn =  m_trade_in_collection_buttons[m_index_of_collection_set_to_show].gameObject;
 			
-			pBtn.transform.localScale = m_pulsating_base_scale[m_index_of_collection_set_to_show];
+			trade_btn.transform.localScale = m_pulsating_base_scale[m_index_of_collection_set_to_show];
 			
 			while(m_pulsating_current_trade_button) {
 				float t = 0f;
 				while(t < 1f) {
 					yield return new WaitForFixedUpdate();
-					pBtn.transform.localScale = Vector3.Lerp(m_pulsating_base_scale[m_index_of_collection_set_to_show], m_pulsating_base_scale[m_index_of_collection_set_to_show] * c_pulse_max_size, t);
-					t += Time.fixedDeltaTime / m_scale_over_time_duration;
+					trade_btn.transform.localScale = Vector3.Lerp(m_pulsating_base_scale[m_index_of_collection_set_to_show], m_pulsating_base_scale[m_index_of_collection_set_to_show] * c_pulse_max_size, t);
+					t += Time.fixedDeltaTime / scale_over_time_duration;
 				}
 				t = 0f;
 				while(t < 1f) {
 					yield return new WaitForFixedUpdate();
-					pBtn.transform.localScale = Vector3.Lerp(m_pulsating_base_scale[m_index_of_collection_set_to_show] * c_pulse_max_size, m_pulsating_base_scale[m_index_of_collection_set_to_show], t);
-					t += Time.fixedDeltaTime / m_scale_over_time_duration;
+					trade_btn.transform.localScale = Vector3.Lerp(m_pulsating_base_scale[m_index_of_collection_set_to_show] * c_pulse_max_size, m_pulsating_base_scale[m_index_of_collection_set_to_show], t);
+					t += Time.fixedDeltaTime / scale_over_time_duration;
 				}
 			}
-			pBtn.transform.localScale = m_pulsating_base_scale[m_index_of_collection_set_to_show];
+			trade_btn.transform.localScale = m_pulsating_base_scale[m_index_of_collection_set_to_show];
 		}
 	}
 }
