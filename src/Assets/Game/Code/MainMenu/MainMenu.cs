@@ -152,7 +152,7 @@ public class MainMenu:MonoBehaviour
 		if(m_progress_bar_one && m_total_prizes_for_scene_one != 0)
 		{
 			int collected_pieces_one = PlayerPrefs.GetInt("scene_0::puzzle_pieces_collected", 0);
-			m_progress_bar_one.Value = (float)collected_pieces_one/(float) m_total_prizes_for_scene_one;
+			m_progress_bar_one.Value = (float)collected_pieces_one/m_total_prizes_for_scene_one;
 			
 			TextMesh tmesh_one = m_progress_bar_one.GetComponentInChildren<TextMesh>();
 			if(tmesh_one)
@@ -164,7 +164,7 @@ public class MainMenu:MonoBehaviour
 		if(m_progress_bar_two && m_total_prizes_for_scene_two != 0)
 		{
 			int collected_pieces_two = PlayerPrefs.GetInt("scene_1::puzzle_pieces_collected", 0);
-			m_progress_bar_two.Value = (float)collected_pieces_two/(float) m_total_prizes_for_scene_two;
+			m_progress_bar_two.Value = (float)collected_pieces_two/m_total_prizes_for_scene_two;
 			
 			TextMesh tmesh_two = m_progress_bar_two.GetComponentInChildren<TextMesh>();
 			if(tmesh_two)
@@ -300,7 +300,7 @@ public class MainMenu:MonoBehaviour
 	
 	private IEnumerator pulse_play_button(GameObject button)
 	{
-		float inverse_multiplayer = 1.0f/m_time_to_pulse;
+		float inverse_multiplier = 1.0f/m_time_to_pulse;
 		Vector3 start_scale = button.transform.localScale;
 		Vector3 end_scale = start_scale * 1.25f;	
 
@@ -310,14 +310,14 @@ public class MainMenu:MonoBehaviour
 			{
 				button.transform.localScale = Vector3.Lerp(start_scale, end_scale, t);
 				yield return new WaitForFixedUpdate();
-				t += Time.fixedDeltaTime * inverse_multiplayer;	
+				t += Time.fixedDeltaTime * inverse_multiplier;	
 			}
 			
 			for(float t = 0.0f; t < 1.0f;)
 			{
 				button.transform.localScale = Vector3.Lerp(end_scale, start_scale, t);
 				yield return new WaitForFixedUpdate();
-				t += Time.fixedDeltaTime * inverse_multiplayer;	
+				t += Time.fixedDeltaTime * inverse_multiplier;	
 			}
 		}
 	}
