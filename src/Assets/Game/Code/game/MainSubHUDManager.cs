@@ -108,16 +108,16 @@ public class MainSubHUDManager : UIPanelManager {
 		}
 		foreach(ArrowInstanceData aid in m_arrows) 
 		{
-			ForceDeactivate aptr = aid.get_arrow();
+			ForceDeactivate arrow = aid.get_arrow();
 			GameObject pulsating = aid.get_pulsating_object();
-			if(aptr)
+			if(arrow)
 			{
 				if(pulsating)
 				{
-					aid.set_base_position( aptr.transform.position - pulsating.transform.position);
+					aid.set_base_position( arrow.transform.position - pulsating.transform.position);
 				}
-				aptr.stay_disabled = true;
-				aptr.gameObject.active = false;
+				arrow.stay_disabled = true;
+				arrow.gameObject.active = false;
 			}
 			if(pulsating)
 			{
@@ -198,10 +198,10 @@ public class MainSubHUDManager : UIPanelManager {
 		for(int i = 0; i < count; i++)
 		{
 			Arrows which_arrow = m_arrow_queue.Dequeue();
-			int ptr_index = get_index_for_arrow(which_arrow);
-			if(MathHelper.within(ptr_index, 0, m_arrows.Length))
+			int arrow_index = get_index_for_arrow(which_arrow);
+			if(MathHelper.within(arrow_index, 0, m_arrows.Length))
 			{
-				m_arrows[ptr_index].set_is_showing(true);
+				m_arrows[arrow_index].set_is_showing(true);
 				StartCoroutine(showMenuCoroutine(which_arrow));
 			}
 			m_arrow_queue.Enqueue(which_arrow);
@@ -240,7 +240,7 @@ public class MainSubHUDManager : UIPanelManager {
 			Debug.LogWarning("showMenuCoroutine cannot deal with the nonexistence of arrows");
 			yield break;
 		}
-		int ptr_index = get_index_for_arrow(which);
+		int arrow_index = get_index_for_arrow(which);
 			
 		while(m_arrow_queue.Count > 1 && m_arrow_queue.Peek() != which)
 		{
@@ -252,9 +252,9 @@ public class MainSubHUDManager : UIPanelManager {
 			yield return new WaitForEndOfFrame();
 		}	
 		ArrowInstanceData aid = null;
-		if(MathHelper.within(ptr_index, 0, m_arrows.Length))
+		if(MathHelper.within(arrow_index, 0, m_arrows.Length))
 		{
-			aid = m_arrows[ptr_index];
+			aid = m_arrows[arrow_index];
 		}
 		if(aid!=null)
 		{
@@ -275,8 +275,8 @@ public class MainSubHUDManager : UIPanelManager {
 			UIButton animation_reset_button = aid.get_animation_dismissal_button();
 			if(animation_reset_button)
 			{
-				EZInputDelegate dis_del = null;
-				dis_del = delegate(ref POINTER_INFO p_info)
+				EZInputDelegate dismissal_handler = null;
+				dismissal_handler = delegate(ref POINTER_INFO p_info)
 				{
 					if (p_info.evt == POINTER_INFO.INPUT_EVENT.RELEASE)
 					{
@@ -286,10 +286,10 @@ public class MainSubHUDManager : UIPanelManager {
 						{
 							m_arrow_queue.Dequeue();
 						}
-						animation_reset_button.RemoveInputDelegate(dis_del);
+						animation_reset_button.RemoveInputDelegate(dismissal_handler);
 					}
 				};
-				animation_reset_button.AddInputDelegate(dis_del);
+				animation_reset_button.AddInputDelegate(dismissal_handler);
 			}
 		}
 	}
