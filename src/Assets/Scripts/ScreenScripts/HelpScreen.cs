@@ -120,9 +120,9 @@ public class HelpScreen: MonoBehaviour
 		}
 	}
 	
-	public void move_help_item(int a_index)
+	public void move_help_item(int item_index)
 	{
-		HelpScreenItem scroll_item = m_scroll_list.GetItem(a_index).gameObject.GetComponent<HelpScreenItem>();
+		HelpScreenItem scroll_item = m_scroll_list.GetItem(item_index).gameObject.GetComponent<HelpScreenItem>();
 		m_target_position = scroll_item.scroll_position;
 		
 		m_take_control_away = true;
@@ -204,23 +204,23 @@ public class HelpScreen: MonoBehaviour
 	}
 	
 	
-	private void select_item(IUIListObject obj, bool use_timer)
+	private void select_item(IUIListObject list_object, bool use_timer)
 	{
 		if(use_timer && m_select_timer < m_select_timer_max)
 		{
 			return;
 		}
 		
-		if (m_scroll_list != null && obj != null && m_text_mesh != null)
+		if (m_scroll_list != null && list_object != null && m_text_mesh != null)
 		{
 			if(m_scroll_list.SelectedItem != null)
 			{
 				(m_scroll_list.SelectedItem).transform.localScale = Vector3.one;
 			}
 			m_select_timer = 0;
-			m_scroll_list.SelectedItem = obj;
-			obj.transform.localScale = new Vector3(1.25f, 1.25f, 1.25f);
-			HelpScreenItem item = obj.gameObject.GetComponent<HelpScreenItem>();
+			m_scroll_list.SelectedItem = list_object;
+			list_object.transform.localScale = new Vector3(1.25f, 1.25f, 1.25f);
+			HelpScreenItem item = list_object.gameObject.GetComponent<HelpScreenItem>();
 			if (item)
 			{
 				m_text_mesh.text = item.get_help_text();
@@ -232,21 +232,21 @@ public class HelpScreen: MonoBehaviour
 		}
 	}
 	
-	private IEnumerator grow_item(GameObject obj)
+	private IEnumerator grow_item(GameObject item_object)
 	{
 		growing_items++;
 		Vector3 goal = new Vector3(1.5f, 1.5f, 1.5f);
 		float t = 0;
 		while(t < 1)
 		{
-			obj.transform.localScale = Vector3.Lerp(Vector3.one,
+			item_object.transform.localScale = Vector3.Lerp(Vector3.one,
 			                                        goal,
 			                                        t);
 			yield return new WaitForFixedUpdate();
 			
 			if( growing_items > 1 )
 			{
-				obj.transform.localScale = Vector3.one;
+				item_object.transform.localScale = Vector3.one;
 				break;
 			}
 			t += Time.deltaTime / c_time_to_grow;
