@@ -33,19 +33,19 @@ public class HelpTipManager: MonoBehaviour
 			pop_up_panel_manager.BringIn(m_help_items[(int)help_item_type].get_panel());
 			
 			GameObject parent_object = m_help_items[(int)help_item_type].gameObject;
-			UIBtnChangePanel panel = m_help_items[(int)help_item_type].gameObject.GetComponentInChildren<UIBtnChangePanel>();
-			if(parent_object && panel)
+			UIBtnChangePanel dismiss_button = m_help_items[(int)help_item_type].gameObject.GetComponentInChildren<UIBtnChangePanel>();
+			if(parent_object && dismiss_button)
 			{
 				EZInputDelegate dismissal_handler = null;
 				dismissal_handler = delegate(ref POINTER_INFO p_info) {
 					if(p_info.evt == POINTER_INFO.INPUT_EVENT.TAP)
 					{
 						parent_object.SetActiveRecursively(false);
-						panel.RemoveInputDelegate(dismissal_handler);
+						dismiss_button.RemoveInputDelegate(dismissal_handler);
 					}
 				};
 				
-				panel.AddInputDelegate(dismissal_handler);
+				dismiss_button.AddInputDelegate(dismissal_handler);
 			} 
 		}
 		else
