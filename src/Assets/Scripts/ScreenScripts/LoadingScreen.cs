@@ -65,8 +65,8 @@ public class LoadingScreen: MonoBehaviour
 		
 		if (scene_to_load == string.Empty)
 		{
-			int game_base_first_run = PlayerPrefs.GetInt("GameBase::number_of_runs", 0);
-			if (game_base_first_run == 0)
+			int number_of_runs = PlayerPrefs.GetInt("GameBase::number_of_runs", 0);
+			if (number_of_runs == 0)
 			{
 				scene_to_load = m_initial_scene_to_load;
 			}
