@@ -145,14 +145,14 @@ public class ShopScreen : MonoBehaviour
         if (this.m_confirm_purchase_item_screen && this.m_confirm_purchase_item_screen.active)
         {
             Player instance = Player.get_instance();
-            SoundManager manager2 = SoundManager.get_instance();
+            SoundManager sound_manager = SoundManager.get_instance();
             if (instance && instance.can_spend_bonus_currency_amount(this.m_currently_selected_item.get_currency_cost()))
             {
                 instance.actually_spend_amount(this.m_currently_selected_item.get_currency_cost());
                 this.activate_shop_item_purchased_delegate(this.m_currently_selected_item);
-                if (manager2)
+                if (sound_manager)
                 {
-                    manager2.play_sound(SoundItem.SoundEnum.SOUND_PURCHASE_SOUND, false);
+                    sound_manager.play_sound(SoundItem.SoundEnum.SOUND_PURCHASE_SOUND, false);
                 }
                 if (!this.m_currently_selected_item.does_unlock_once())
                 {
@@ -248,9 +248,9 @@ public class ShopScreen : MonoBehaviour
     {
         if ((ptr.evt == POINTER_INFO.INPUT_EVENT.DRAG) && this.m_gui_camera)
         {
-            Vector3 vector2 = this.m_gui_camera.ScreenToViewportPoint(ptr.inputDelta);
-            Vector3 vector3 = this.m_gui_camera.ScreenToViewportPoint(Vector3.zero);
-            if ((vector2 - vector3).x > (3f * Time.deltaTime))
+            Vector3 viewport_delta = this.m_gui_camera.ScreenToViewportPoint(ptr.inputDelta);
+            Vector3 viewport_origin = this.m_gui_camera.ScreenToViewportPoint(Vector3.zero);
+            if ((viewport_delta - viewport_origin).x > (DRAG_SPEED_THRESHOLD_FOR_SWITCHING * Time.deltaTime))
             {
                 if (this.m_game_ui_manager)
                 {
@@ -321,7 +321,7 @@ public class ShopScreen : MonoBehaviour
         this.m_processing_shop_request = false;
     }
 
-    public void apply_purchase(int numer_of_consumables)
+    public void apply_purchase(int number_of_consumables)
     {
         Player instance = Player.get_instance();
         if (!instance)
@@ -330,7 +330,7 @@ public class ShopScreen : MonoBehaviour
         }
         else
         {
-            instance.increment_current_consumable(numer_of_consumables, false);
+            instance.increment_current_consumable(number_of_consumables, false);
             this.update_level_and_coin_amount();
         }
     }
@@ -401,9 +401,9 @@ public class ShopScreen : MonoBehaviour
             }
             if (this.m_store_coin_count != null)
             {
-                foreach (TextMesh mesh2 in this.m_store_coin_count)
+                foreach (TextMesh mesh in this.m_store_coin_count)
                 {
-                    mesh2.text = string.Empty + instance.get_current_bonus_currency();
+                    mesh.text = string.Empty + instance.get_current_bonus_currency();
                 }
             }
         }
@@ -484,20 +484,20 @@ public class ShopScreen : MonoBehaviour
     {
         if (this.m_confirm_purchase_icon_location)
         {
-            GameObject item = shop_item.get_main_icon();
-            if (item)
+            GameObject main_icon = shop_item.get_main_icon();
+            if (main_icon)
             {
-                this.m_currently_selected_icon = (GameObject) UnityEngine.Object.Instantiate(item);
+                this.m_currently_selected_icon = (GameObject) UnityEngine.Object.Instantiate(main_icon);
                 if (this.m_currently_selected_icon)
                 {
                     this.m_currently_selected_icon.transform.parent = this.m_confirm_purchase_icon_location;
                     this.m_currently_selected_icon.transform.localPosition = Vector3.zero;
                     this.m_currently_selected_icon.transform.localRotation = Quaternion.Euler(Vector3.zero);
                     this.m_currently_selected_icon.transform.localScale *= 0.65f;
-                    UISettings component = this.m_currently_selected_icon.GetComponent<UISettings>();
-                    if (component)
+                    UISettings ui_settings = this.m_currently_selected_icon.GetComponent<UISettings>();
+                    if (ui_settings)
                     {
-                        component.enabled = false;
+                        ui_settings.enabled = false;
                     }
                     DepthManager.setup_render_queue(this.m_currently_selected_icon, DepthManager.DepthValues.DEPTH_UI7);
                 }
