@@ -6,7 +6,7 @@ public class ShopHelp : MonoBehaviour {
 	[SerializeField] private string m_help_text = string.Empty;
 	[SerializeField] private float m_time_to_live = 2f;
 	[SerializeField] private Vector3 m_offset = new Vector3(0, .075f, 0);
-	private UIButton m_assButton;
+	private UIButton m_associatedButton;
 	private TextMesh m_textMesh;
 	private ForceDeactivate m_forceDeactivate;
 	private bool m_canShow = false;
@@ -14,8 +14,8 @@ public class ShopHelp : MonoBehaviour {
 
 	public void init()
 	{
-		m_assButton = gameObject.GetComponent<UIButton>();
-		if(m_assButton == null || m_text_box == null)
+		m_associatedButton = gameObject.GetComponent<UIButton>();
+		if(m_associatedButton == null || m_text_box == null)
 		{
 			Debug.Log("Incomplete declaration of ShopHelp");
 			return;
@@ -72,6 +72,6 @@ public class ShopHelp : MonoBehaviour {
 
 	public UIButton get_shop_help_button()
 	{
-		return m_assButton;
+		return m_associatedButton;
 	}
 }
