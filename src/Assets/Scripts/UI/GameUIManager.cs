@@ -525,7 +525,7 @@ public class GameUIManager : UIPanelManager
 
     public void activate_panel_change_delegate(PanelChange panel_that_activates_call)
     {
-        int max_index = Mathf.Min((int)panel_that_activates_call, c_number_of_blinks);
+        int max_index = Mathf.Min((int)panel_that_activates_call, (int)PanelChange.PANEL_SIZE - 1);
         if (m_change_panel_delegates != null
             && m_change_panel_delegates[max_index] != null)
         {
