@@ -716,11 +716,11 @@ public class GameUIManager : UIPanelManager
     {
         //Destroy admob object
 
-        GameObject test = GameObject.Find("AdMobAndroidManager");
-        if (test)
+        GameObject admob_manager = GameObject.Find("AdMobAndroidManager");
+        if (admob_manager)
         {
-            test.SendMessage("permanently_remove_ads");
-            Destroy(test);
+            admob_manager.SendMessage("permanently_remove_ads");
+            Destroy(admob_manager);
         }
 
         unregister_panel_change_delegate(enable_ads, PanelChange.PANEL_MAIN);
@@ -766,30 +766,30 @@ public class GameUIManager : UIPanelManager
         }
         else
         {
-            GameObject new_obj = GameObject.Find("AdMobAndroidManager");
-            if (!new_obj)
+            GameObject admob_manager = GameObject.Find("AdMobAndroidManager");
+            if (!admob_manager)
             {
-                new_obj = (GameObject)Object.Instantiate(m_admob_prefab);
+                admob_manager = (GameObject)Object.Instantiate(m_admob_prefab);
             }
 
-            m_admob = new_obj.GetComponent<AdMobAndroidAdapter>();
+            m_admob = admob_manager.GetComponent<AdMobAndroidAdapter>();
             Invoke("enable_ads", 1.0f);
         }
 
-        GameObject new_obj1 = GameObject.Find("TapjoyAndroidManager");
-        if (!new_obj1)
+        GameObject tapjoy_manager = GameObject.Find("TapjoyAndroidManager");
+        if (!tapjoy_manager)
         {
             Object.Instantiate(m_tapjoy_prefab);
         }
 
-        GameObject new_obj2 = GameObject.Find("Flurry(Clone)");
-        if (!new_obj2)
+        GameObject flurry = GameObject.Find("Flurry(Clone)");
+        if (!flurry)
         {
             Object.Instantiate(m_flurry_prefab);
         }
 
-        GameObject new_obj3 = GameObject.Find("IABAndroidManager");
-        if (!new_obj3)
+        GameObject iab_manager = GameObject.Find("IABAndroidManager");
+        if (!iab_manager)
         {
             Object.Instantiate(m_iab_prefab);
         }
