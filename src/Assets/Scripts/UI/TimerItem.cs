@@ -36,10 +36,10 @@ public class TimerItem : MonoBehaviour
         }
         if (this.m_timer_text_mesh)
         {
-            int num = Mathf.RoundToInt(this.m_lifetime);
-            int num2 = num / 60;
-            num %= 60;
-            this.m_timer_text_mesh.text = string.Empty + num2.ToString("00") + ":" + num.ToString("00");
+            int seconds = Mathf.RoundToInt(this.m_lifetime);
+            int minutes = seconds / 60;
+            seconds %= 60;
+            this.m_timer_text_mesh.text = string.Empty + minutes.ToString("00") + ":" + seconds.ToString("00");
         }
     }
 
@@ -53,10 +53,10 @@ public class TimerItem : MonoBehaviour
         this.m_lifetime = lifetime;
         if (this.m_timer_text_mesh)
         {
-            int num = Mathf.RoundToInt(this.m_lifetime);
-            int num2 = num / 60;
-            num %= 60;
-            this.m_timer_text_mesh.text = string.Empty + num2.ToString("00") + ":" + num.ToString("00");
+            int seconds = Mathf.RoundToInt(this.m_lifetime);
+            int minutes = seconds / 60;
+            seconds %= 60;
+            this.m_timer_text_mesh.text = string.Empty + minutes.ToString("00") + ":" + seconds.ToString("00");
         }
     }
 
@@ -111,10 +111,10 @@ public class TimerItem : MonoBehaviour
         }
         if (this.m_timer_text_mesh)
         {
-            int num = Mathf.RoundToInt(this.m_lifetime);
-            int num2 = num / 60;
-            num %= 60;
-            this.m_timer_text_mesh.text = string.Empty + num2.ToString("00") + ":" + num.ToString("00");
+            int seconds = Mathf.RoundToInt(this.m_lifetime);
+            int minutes = seconds / 60;
+            seconds %= 60;
+            this.m_timer_text_mesh.text = string.Empty + minutes.ToString("00") + ":" + seconds.ToString("00");
         }
         return (this.m_lifetime > 0f);
     }
