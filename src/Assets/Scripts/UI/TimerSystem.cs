@@ -24,15 +24,15 @@ public class TimerSystem : MonoBehaviour
         }
         if (this.m_timer_prefab)
         {
-            TimerItem item2 = (TimerItem) UnityEngine.Object.Instantiate(this.m_timer_prefab);
-            item2.transform.parent = this.m_timer_position;
-            item2.transform.localPosition = Vector3.up * this.m_current_position;
-            item2.transform.localRotation = Quaternion.identity;
-            item2.transform.localScale = Vector3.one;
-            item2.init_float(timer_time, title);
-            this.m_timer_items.Add(item2);
+            TimerItem new_timer = (TimerItem) UnityEngine.Object.Instantiate(this.m_timer_prefab);
+            new_timer.transform.parent = this.m_timer_position;
+            new_timer.transform.localPosition = Vector3.up * this.m_current_position;
+            new_timer.transform.localRotation = Quaternion.identity;
+            new_timer.transform.localScale = Vector3.one;
+            new_timer.init_float(timer_time, title);
+            this.m_timer_items.Add(new_timer);
             this.m_current_position += this.m_delta_y;
-            return item2;
+            return new_timer;
         }
         return null;
     }
@@ -48,15 +48,15 @@ public class TimerSystem : MonoBehaviour
         }
         if (this.m_timer_prefab)
         {
-            TimerItem item2 = (TimerItem) UnityEngine.Object.Instantiate(this.m_timer_prefab);
-            item2.transform.parent = this.m_timer_position;
-            item2.transform.localPosition = Vector3.up * this.m_current_position;
-            item2.transform.localRotation = Quaternion.identity;
-            item2.transform.localScale = Vector3.one;
-            item2.init_delegate(time_delegate, title);
-            this.m_timer_items.Add(item2);
+            TimerItem new_timer = (TimerItem) UnityEngine.Object.Instantiate(this.m_timer_prefab);
+            new_timer.transform.parent = this.m_timer_position;
+            new_timer.transform.localPosition = Vector3.up * this.m_current_position;
+            new_timer.transform.localRotation = Quaternion.identity;
+            new_timer.transform.localScale = Vector3.one;
+            new_timer.init_delegate(time_delegate, title);
+            this.m_timer_items.Add(new_timer);
             this.m_current_position += this.m_delta_y;
-            return item2;
+            return new_timer;
         }
         return null;
     }
@@ -71,24 +71,24 @@ public class TimerSystem : MonoBehaviour
 
     public void update()
     {
-        List<TimerItem> list = new List<TimerItem>();
-        int num = 0;
+        List<TimerItem> expired_timers = new List<TimerItem>();
+        int expired_count = 0;
         foreach (TimerItem item in this.m_timer_items)
         {
             if (!item.update())
             {
-                list.Add(item);
-                num++;
+                expired_timers.Add(item);
+                expired_count++;
             }
-            else if (num > 0)
+            else if (expired_count > 0)
             {
-                item.move_timer((Vector3.down * ((float) num)) * this.m_delta_y);
+                item.move_timer((Vector3.down * expired_count) * this.m_delta_y);
             }
         }
-        foreach (TimerItem item2 in list)
+        foreach (TimerItem expired_timer in expired_timers)
         {
-            this.m_timer_items.Remove(item2);
-            UnityEngine.Object.Destroy(item2.gameObject);
+            this.m_timer_items.Remove(expired_timer);
+            UnityEngine.Object.Destroy(expired_timer.gameObject);
             this.m_current_position -= this.m_delta_y;
         }
     }
