@@ -99,16 +99,16 @@ public class MessageItem : MonoBehaviour
 	{
 		float t = time_twice_over_duration;
 		float time = ( t < 1.0f ) ? 0.0f : 1.0f;
-		float s = ( t < 1.0f ) ? start : max;
-		float m_f = ( t < 1.0f ) ? max : end;
+		float segment_start = ( t < 1.0f ) ? start : max;
+		float segment_end = ( t < 1.0f ) ? max : end;
 		float slope = ( t < 1.0f ) ? 0.75f : 0.0f;
 		float out_slope = ( t < 1.0f ) ? 0.0f : -0.75f;
 
 		float adjTime = t - time;
-		float tangentSlope1 = slope - ( m_f - s );
-		float tangentSlope2 = -out_slope - ( m_f - s );
+		float tangentSlope1 = slope - ( segment_end - segment_start );
+		float tangentSlope2 = -out_slope - ( segment_end - segment_start );
 
-		float value = ( 1.0f - adjTime ) * s + adjTime * m_f + ( adjTime ) * ( 1.0f - adjTime ) * ( tangentSlope1 * ( 1.0f - adjTime ) + tangentSlope2 * adjTime );
+		float value = ( 1.0f - adjTime ) * segment_start + adjTime * segment_end + ( adjTime ) * ( 1.0f - adjTime ) * ( tangentSlope1 * ( 1.0f - adjTime ) + tangentSlope2 * adjTime );
 
 		return value;
 	}
