@@ -7,10 +7,10 @@ public class InputHelper : MonoBehaviour
     const float DOUBLE_TAP_TIME_LIMIT = 0.5f;
     const float LOCAL_TOUCH_SKIN_FACTOR = 1.3f;
 
-    static float m_last_touch_began_time = -9000;
-    static float m_touch_began_time = -9000;
+    static float s_last_touch_began_time = -9000;
+    static float s_touch_began_time = -9000;
 
-    static event TouchCallback m_double_tap_event;
+    static event TouchCallback s_double_tap_event;
 
     #endregion
 
@@ -27,16 +27,16 @@ public class InputHelper : MonoBehaviour
             TouchPhase phase = get_touch_phase(i);
             if (phase == TouchPhase.Began)
             {
-                m_last_touch_began_time = m_touch_began_time;
-                m_touch_began_time = Time.time;
+                s_last_touch_began_time = s_touch_began_time;
+                s_touch_began_time = Time.time;
             }
             else if (phase == TouchPhase.Ended)
             {
-                if (Time.time - m_last_touch_began_time < DOUBLE_TAP_TIME_LIMIT)
+                if (Time.time - s_last_touch_began_time < DOUBLE_TAP_TIME_LIMIT)
                 {
-                    if (m_double_tap_event != null)
+                    if (s_double_tap_event != null)
                     {
-                        m_double_tap_event(i);
+                        s_double_tap_event(i);
                     }
                 }
             }
@@ -69,12 +69,12 @@ public class InputHelper : MonoBehaviour
     }
     public static void register_double_tap_callback(TouchCallback cb)
     {
-        m_double_tap_event += cb;
+        s_double_tap_event += cb;
     }
     public static void reset_double_tap()
     {
-        m_last_touch_began_time = -9000;
-        m_touch_began_time = -9000;
+        s_last_touch_began_time = -9000;
+        s_touch_began_time = -9000;
     }
 
     /// <summary>
