@@ -110,14 +110,12 @@ public abstract class GameBase : MonoBehaviour
 
 	public static float calculate_consumable_rate_in_seconds( float rate, TimeUnits unit )
 	{
-		float exp = Mathf.Pow(60.0f, (int)unit);
-		return exp*rate;
+		return Mathf.Pow(60.0f, (int)unit)*rate;
 	}
 
 	public float get_online_time_per_consumable()
 	{
-		float rate = PlayerPrefs.GetFloat("scene_"+get_scene_number()+"::consumable_online_regen_rate", get_default_online_time_per_consumable() );
-		return rate;
+		return PlayerPrefs.GetFloat("scene_"+get_scene_number()+"::consumable_online_regen_rate", get_default_online_time_per_consumable() );
 	}
 	
 	public static float get_default_online_time_per_consumable()
@@ -132,8 +130,7 @@ public abstract class GameBase : MonoBehaviour
 	
 	public float get_offline_time_per_consumable()
 	{
-		float rate = PlayerPrefs.GetFloat("scene_"+get_scene_number()+"::consumable_offline_regen_rate", get_default_offline_time_per_consumable() );
-		return rate;
+		return PlayerPrefs.GetFloat("scene_"+get_scene_number()+"::consumable_offline_regen_rate", get_default_offline_time_per_consumable() );
 	}
 	
 	public static float get_default_offline_time_per_consumable()
