@@ -219,14 +219,14 @@ public class GameClawz : GameBase
 	{
 		if (spawner)
 		{
-			ItemBase[] list = spawner.get_coin_array();
-			m_coin_values = new int[list.Length];
-			m_coin_spawn_percentages = new int[list.Length];
+			ItemBase[] coins = spawner.get_coin_array();
+			m_coin_values = new int[coins.Length];
+			m_coin_spawn_percentages = new int[coins.Length];
 
-			for (int i = 0; i < list.Length; i++)
+			for (int i = 0; i < coins.Length; i++)
 			{
-				m_coin_values[i] = list[i].get_item_identifier();
-				m_coin_spawn_percentages[i] = list[i].get_percent_chance();
+				m_coin_values[i] = coins[i].get_item_identifier();
+				m_coin_spawn_percentages[i] = coins[i].get_percent_chance();
 				
 				if (i > 0)
 				{
@@ -495,12 +495,12 @@ public class GameClawz : GameBase
 		enable_rotate_camera();
 	}
 
-	private void view_rotate_arrow(ForceDeactivate obj, bool onFlag)
+	private void view_rotate_arrow(ForceDeactivate arrow, bool visible)
 	{
-		if (obj)
+		if (arrow)
 		{
-			obj.stay_disabled = !onFlag;
-			obj.gameObject.active = onFlag;
+			arrow.stay_disabled = !visible;
+			arrow.gameObject.active = visible;
 		}
 	}
 
@@ -735,9 +735,7 @@ public class GameClawz : GameBase
 			{
 				if (collection_set_manager)
 				{
-					GameObject obj = collection_set_manager.create_random_prize(true, m_number_of_runs == 0 && m_number_of_fills == 0);
-					
-					return obj;
+					return collection_set_manager.create_random_prize(true, m_number_of_runs == 0 && m_number_of_fills == 0);
 				}
 			}
 			
@@ -745,9 +743,7 @@ public class GameClawz : GameBase
 		}
 		else if (m_spawner.can_spawn_special_item())
 		{
-			GameObject obj = m_spawner.spawn_special_item(-1, true);
-			
-			return obj;
+			return m_spawner.spawn_special_item(-1, true);
 		}
 		else
 		{
@@ -778,9 +774,7 @@ public class GameClawz : GameBase
 
 			if (m_spawner && i < m_coin_values.Length)
 			{
-				GameObject obj = m_spawner.spawn_coin(m_coin_values[i], use_limit);
-				
-				return obj;
+				return m_spawner.spawn_coin(m_coin_values[i], use_limit);
 			}
 		}
 
@@ -833,7 +827,7 @@ public class GameClawz : GameBase
 	{
 		PlayerPrefs.SetInt("GameClaws_"+scene+"::current_index_of_prize_to_spawn", m_current_index_of_prize_to_spawn);
 
-		PlayerPrefs.SetFloat("GameClaws_"+scene+"::m_puzzle_spawn_timer", (float)m_puzzle_spawn_timer);
+		PlayerPrefs.SetFloat("GameClaws_"+scene+"::m_puzzle_spawn_timer", m_puzzle_spawn_timer);
 	}
 	
 	public void load_instance_data( int scene )
