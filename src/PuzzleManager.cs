@@ -160,15 +160,15 @@ public class PuzzleManager : MonoBehaviour {
 	}
 
 	public int get_num_pieces_collected() {
-		int num = 0;
+		int count = 0;
 
 		foreach(bool has_collected_piece in m_has_puzzle_pieces) {
 			if(has_collected_piece) {
-				++num;
+				++count;
 			}
 		}
 
-		return num;
+		return count;
 	}
 
 	public int get_total_num_pieces() {
@@ -184,13 +184,13 @@ public class PuzzleManager : MonoBehaviour {
 		}
 
 		// copy to integer array to save out to player prefs
-		int[] int_array = new int[arr_len];
-		m_has_puzzle_pieces.CopyTo(int_array, 0);
+		int[] collected_int_array = new int[arr_len];
+		m_has_puzzle_pieces.CopyTo(collected_int_array, 0);
 
 		// set up the spawnable array
 		BitArray spawnable_array = new BitArray(m_has_puzzle_pieces.Count, false);
-		foreach(int ind in m_spawnable_puzzle_piece_indices) {
-			spawnable_array[ind] = true;
+		foreach(int index in m_spawnable_puzzle_piece_indices) {
+			spawnable_array[index] = true;
 		}
 
 		// copy that over!
@@ -198,8 +198,8 @@ public class PuzzleManager : MonoBehaviour {
 		spawnable_array.CopyTo(spawnable_int_array, 0);
 
 		// save out if we've collected THIS piece
-		for(int i = 0; i < int_array.Length; ++i) {
-			PlayerPrefs.SetInt("has_puzzle_pieces_" + scene_number + "-p" + i, int_array[i]);
+		for(int i = 0; i < collected_int_array.Length; ++i) {
+			PlayerPrefs.SetInt("has_puzzle_pieces_" + scene_number + "-p" + i, collected_int_array[i]);
 			PlayerPrefs.SetInt("is_spawnable_" + scene_number + "-p" + i, spawnable_int_array[i]);
 		}
 
@@ -216,16 +216,16 @@ public class PuzzleManager : MonoBehaviour {
 			arr_len = 1;
 		}
 
-		int[] int_array = new int[arr_len];
+		int[] collected_int_array = new int[arr_len];
 		int[] spawnable_int_array = new int[arr_len];
 
 		// load in if we've collected THIS piece
-		for(int i = 0; i < int_array.Length; ++i) {
-			int_array[i] = PlayerPrefs.GetInt("has_puzzle_pieces_" + scene_number + "-p" + i, 0);
+		for(int i = 0; i < collected_int_array.Length; ++i) {
+			collected_int_array[i] = PlayerPrefs.GetInt("has_puzzle_pieces_" + scene_number + "-p" + i, 0);
 			spawnable_int_array[i] = PlayerPrefs.GetInt("is_spawnable_" + scene_number + "-p" + i, -1);
 		}
 
-		m_has_puzzle_pieces = new BitArray(int_array);
+		m_has_puzzle_pieces = new BitArray(collected_int_array);
 		BitArray spawnable_array = new BitArray(spawnable_int_array);
 
 		for(int i = 0; i < m_puzzle_pieces.Length; ++i) {
