@@ -410,8 +410,7 @@ public class PrizeClawManager : MonoBehaviour
                                 // choose an FX scale based on the item that was collected
                                 float effect_scale = .3f;
 
-                                int index = item.get_item_identifier();
-                                switch(index)
+                                switch(item.get_item_identifier())
                                 {
                                     // +1 coins
                                     case 1:
@@ -1067,8 +1066,7 @@ public class PrizeClawManager : MonoBehaviour
 
     public float get_rise_distance()
     {
-        float rise_distance = m_start_y_value - transform.position.y;
-        return rise_distance;
+        return m_start_y_value - transform.position.y;
     }
 
     public PrizeClaw get_current_prize_claw()
