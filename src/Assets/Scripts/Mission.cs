@@ -128,9 +128,9 @@ public class Mission : MonoBehaviour {
 		player.increment_current_consumable(reward.m_amount_of_consumables, false);
 		player.gain_xp(reward.m_amount_of_experience, false);
         if(reward.m_amount_of_energy > 0){
-            BonusManager bonusManager = BonusManager.get_instance();
-            if(bonusManager){
-                bonusManager.increment_mana(reward.m_amount_of_energy);
+            BonusManager bonus_manager = BonusManager.get_instance();
+            if(bonus_manager){
+                bonus_manager.increment_mana(reward.m_amount_of_energy);
             }
         }
 		Spawner spawner = Spawner.get_instance();
