@@ -8,7 +8,7 @@ public class Spawner : MonoBehaviour
 #region SERIALIZED
     private const int FILE_VERSION_NUMBER = 4; // increase this number after we updated how we save the data so we can account for the differences
 
-	[SerializeField] float m_deviation = 00.25f;
+	[SerializeField] float m_deviation = 0.25f;
 	[SerializeField] Transform m_spawn_location;
     [SerializeField] ItemBase[] m_prizes_normal;
     [SerializeField] ItemBase[] m_coins_normal;
@@ -82,8 +82,8 @@ public class Spawner : MonoBehaviour
 
             if (m_low_spec_max_divider > 0)
             {
-                m_max_num_of_prizes = Mathf.CeilToInt((float)m_max_num_of_prizes / m_low_spec_max_divider);
-                m_max_num_of_special_items = Mathf.CeilToInt((float)m_max_num_of_special_items / m_low_spec_max_divider);
+                m_max_num_of_prizes = Mathf.CeilToInt(m_max_num_of_prizes / m_low_spec_max_divider);
+                m_max_num_of_special_items = Mathf.CeilToInt(m_max_num_of_special_items / m_low_spec_max_divider);
             }
         }
         else
@@ -160,12 +160,12 @@ public class Spawner : MonoBehaviour
 	}
 	public void reset_object_position(GameObject game_object)
     {
-        Vector3 vector;
-        vector.x = m_spawn_location.position.x + UnityEngine.Random.Range(-m_deviation, m_deviation);
-        vector.y = m_spawn_location.position.y;
-        vector.z = m_spawn_location.position.z +  UnityEngine.Random.Range(-m_deviation, m_deviation);
+        Vector3 position;
+        position.x = m_spawn_location.position.x + UnityEngine.Random.Range(-m_deviation, m_deviation);
+        position.y = m_spawn_location.position.y;
+        position.z = m_spawn_location.position.z +  UnityEngine.Random.Range(-m_deviation, m_deviation);
         game_object.rigidbody.velocity = Vector3.zero;
-        game_object.transform.position = vector;
+        game_object.transform.position = position;
     }
 
     public GameObject spawn_prize(Prize prize_script, bool uses_limit)
@@ -183,19 +183,19 @@ public class Spawner : MonoBehaviour
             }
         }
         SoundManager sound_manager = SoundManager.get_instance();     
-        Vector3 vector;        
+        Vector3 position;        
 		foreach (ItemBase ib in m_prizes)
 		{
 		    if (ib.is_correct_item(ItemBase.ItemType.ITEM_PRIZE, collection_id, (int)rarity_type))
 		    {
-		        vector.x = m_spawn_location.position.x + UnityEngine.Random.Range(-m_deviation, m_deviation);
-                vector.y = m_spawn_location.position.y;
-                vector.z = m_spawn_location.position.z + UnityEngine.Random.Range(-m_deviation, m_deviation);
+		        position.x = m_spawn_location.position.x + UnityEngine.Random.Range(-m_deviation, m_deviation);
+                position.y = m_spawn_location.position.y;
+                position.z = m_spawn_location.position.z + UnityEngine.Random.Range(-m_deviation, m_deviation);
     			if (sound_manager)
                 {
                     sound_manager.play_sound(SoundItem.SoundEnum.SOUND_PRIZE_FALL, false);
                 }
-    			return create_object(ib, vector, m_initial_prize_rotation);
+    			return create_object(ib, position, m_initial_prize_rotation);
             }
 		}
 		return null;
@@ -222,18 +222,18 @@ public class Spawner : MonoBehaviour
             item_id = UnityEngine.Random.Range(0, m_specials.Length << 2) >> 2; // make sure we drop an item that can be instantiated
         }
 
-        Vector3 vector;
+        Vector3 position;
         ItemBase ib = m_specials[item_id];
         if (ib && ib.is_correct_item(ItemBase.ItemType.ITEM_SPECIAL_ITEM, item_id))
         {
-            vector.x = m_spawn_location.position.x + UnityEngine.Random.Range(-m_deviation, m_deviation);
-            vector.y = m_spawn_location.position.y;
-            vector.z = m_spawn_location.position.z + UnityEngine.Random.Range(-m_deviation, m_deviation);
+            position.x = m_spawn_location.position.x + UnityEngine.Random.Range(-m_deviation, m_deviation);
+            position.y = m_spawn_location.position.y;
+            position.z = m_spawn_location.position.z + UnityEngine.Random.Range(-m_deviation, m_deviation);
             if (sound_manager)
             {
                 sound_manager.play_sound(SoundItem.SoundEnum.SOUND_SPECIAL_ITEM_FALL, false);
             }
-            return create_object(ib, vector);
+            return create_object(ib, position);
         }
         Debug.LogError("Trying to spawn a special item. but item is not special");
         return null;
@@ -250,20 +250,20 @@ public class Spawner : MonoBehaviour
         }
         
         SoundManager sound_manager = SoundManager.get_instance();     
-        Vector3 vector;
+        Vector3 position;
 
         foreach (ItemBase ib in m_coins)
         {
             if (ib.is_correct_item(ItemBase.ItemType.ITEM_COIN, identifier))
             {
-                vector.x = m_spawn_location.position.x + UnityEngine.Random.Range(-m_deviation, m_deviation);
-                vector.y = m_spawn_location.position.y;
-                vector.z = m_spawn_location.position.z + UnityEngine.Random.Range(-m_deviation, m_deviation);
+                position.x = m_spawn_location.position.x + UnityEngine.Random.Range(-m_deviation, m_deviation);
+                position.y = m_spawn_location.position.y;
+                position.z = m_spawn_location.position.z + UnityEngine.Random.Range(-m_deviation, m_deviation);
                 if (sound_manager)
                 {
                     sound_manager.play_sound(SoundItem.SoundEnum.SOUND_COIN_FALL, false);
                 }
-                return create_object(ib, vector);
+                return create_object(ib, position);
             }
         }
         return null;
@@ -280,22 +280,22 @@ public class Spawner : MonoBehaviour
         }
 
         SoundManager sound_manager = SoundManager.get_instance();     
-        Vector3 vector;
+        Vector3 position;
         ItemBase external_item_base = puzzle_piece.get_item_base();
 
         foreach (ItemBase ib in m_puzzle_pieces)
         {
             if (ib.is_correct_item(external_item_base))
             {
-                vector.x = m_spawn_location.position.x + UnityEngine.Random.Range(-m_deviation, m_deviation);
-                vector.y = m_spawn_location.position.y;
-                vector.z = m_spawn_location.position.z + UnityEngine.Random.Range(-m_deviation, m_deviation);
+                position.x = m_spawn_location.position.x + UnityEngine.Random.Range(-m_deviation, m_deviation);
+                position.y = m_spawn_location.position.y;
+                position.z = m_spawn_location.position.z + UnityEngine.Random.Range(-m_deviation, m_deviation);
                 if (sound_manager)
                 {
                     sound_manager.play_sound(SoundItem.SoundEnum.SOUND_PUZZLE_FALL, false);
                 }
 
-                return create_object(ib, vector, m_initial_prize_rotation);
+                return create_object(ib, position, m_initial_prize_rotation);
             }
         }
         return null;
@@ -587,7 +587,7 @@ public class Spawner : MonoBehaviour
     }
     public void destroy_all(bool destroy_coins, bool destroy_special_gems, bool destroy_prizes, bool destroy_puzzle_pieces)
     {
-        LinkedList<ItemBase> list_to_destroy = new LinkedList<ItemBase>();
+        LinkedList<ItemBase> kept_items = new LinkedList<ItemBase>();
         m_current_spawns = 0;
         m_current_prizes = 0;
         m_current_puzzles = 0;
@@ -600,7 +600,7 @@ public class Spawner : MonoBehaviour
             if (type == ItemBase.ItemType.ITEM_COIN && !destroy_coins || type == ItemBase.ItemType.ITEM_SPECIAL_ITEM && !destroy_special_gems
                     || type == ItemBase.ItemType.ITEM_PRIZE && !destroy_prizes || type == ItemBase.ItemType.ITEM_PUZZLE && !destroy_puzzle_pieces)
             {
-                item.set_reference(list_to_destroy.AddLast(item));
+                item.set_reference(kept_items.AddLast(item));
                 m_current_spawns++;
                 if (type == ItemBase.ItemType.ITEM_PRIZE)
                 {
@@ -624,7 +624,7 @@ public class Spawner : MonoBehaviour
                 GameObject.Destroy(item.gameObject);
             }
         }
-        m_instantiated_objects = list_to_destroy;
+        m_instantiated_objects = kept_items;
     }
     public void DEBUG_create_object(ItemBase item)
     {
