@@ -166,7 +166,7 @@ public class BonusManager : MonoBehaviour
 		{
 			m_powers_active[i] = false;
 		}
-		if ((bool)m_power_bonus_parent)
+		if (m_power_bonus_parent)
 		{
 			m_power_bonuses = m_power_bonus_parent.GetComponentsInChildren<BonusItem>();
 		}
@@ -174,7 +174,7 @@ public class BonusManager : MonoBehaviour
 		{
 			m_power_bonuses = new BonusItem[0];
 		}
-		if ((bool)m_tradein_bonus_parent)
+		if (m_tradein_bonus_parent)
 		{
 			m_tradein_bonuses = m_tradein_bonus_parent.GetComponentsInChildren<BonusItem>();
 		}
@@ -230,7 +230,7 @@ public class BonusManager : MonoBehaviour
 		foreach (BonusItem special_bonus in special_bonuses)
 		{
 			int special_collection_id = -1;
-			if ((bool)special_bonus)
+			if (special_bonus)
 			{
 				special_bonus.init(special_collection_id, this);
 				if (special_bonus.get_bonus_type() != BonusTypes.BONUS_NONE && special_bonus.get_bonus_type() != BonusTypes.BONUS_SIZE)
@@ -357,7 +357,7 @@ public class BonusManager : MonoBehaviour
 	public int find_collection_set_id_for_bonus_type(BonusTypes bonus_type)
 	{
 		BonusItem bonus_by_bonus_type = get_bonus_by_bonus_type(bonus_type);
-		if ((bool)bonus_by_bonus_type)
+		if (bonus_by_bonus_type)
 		{
 			return bonus_by_bonus_type.get_associated_collection_id();
 		}
@@ -396,7 +396,7 @@ public class BonusManager : MonoBehaviour
 	public BonusTypes find_bonus_type_for_collection_set_id(int collection_set_id)
 	{
 		BonusItem bonus_by_collection_set_id = get_bonus_by_collection_set_id(collection_set_id);
-		if ((bool)bonus_by_collection_set_id)
+		if (bonus_by_collection_set_id)
 		{
 			return bonus_by_collection_set_id.get_bonus_type();
 		}
@@ -420,7 +420,7 @@ public class BonusManager : MonoBehaviour
 		{
 			tradein_bonus.set_button_enabled(tradein_bonus.get_bonus_cost() <= m_current_mana, m_player_ref.get_current_level());
 		}
-		if ((bool)m_bomb_in_scene)
+		if (m_bomb_in_scene)
 		{
 			m_bomb_in_scene.update();
 			if (m_bomb_in_scene.did_explode())
@@ -436,7 +436,7 @@ public class BonusManager : MonoBehaviour
 			if (m_current_mana < m_max_mana + m_max_mana_joystick_modifier)
 			{
 				m_current_mana++;
-				if ((bool)m_bonus_progress_bar_top)
+				if (m_bonus_progress_bar_top)
 				{
 					m_bonus_progress_bar_top.PlayAnim(0);
 				}
@@ -454,11 +454,11 @@ public class BonusManager : MonoBehaviour
 		}
 		if (m_special_item_fast_claw_timer > 0f)
 		{
-			if ((bool)game_clawz)
+			if (game_clawz)
 			{
 				m_special_item_fast_claw_timer -= game_clawz.get_in_game_delta_time();
 			}
-			if (m_special_item_fast_claw_timer <= 0f && (bool)m_prize_claw_manager_ref)
+			if (m_special_item_fast_claw_timer <= 0f && m_prize_claw_manager_ref)
 			{
 				m_prize_claw_manager_ref.set_fast_claw_factor(1f);
 			}
@@ -474,13 +474,13 @@ public class BonusManager : MonoBehaviour
 		}
 		if (m_x2_money_and_xp_timer > 0f)
 		{
-			if ((bool)game_clawz)
+			if (game_clawz)
 			{
 				m_x2_money_and_xp_timer -= game_clawz.get_in_game_delta_time();
 			}
 			m_x2_money_and_xp_active = m_x2_money_and_xp_timer > 0f;
 		}
-		if ((bool)m_laser)
+		if (m_laser)
 		{
 			m_laser.update();
 		}
@@ -519,7 +519,7 @@ public class BonusManager : MonoBehaviour
 		if (m_x2_money_and_xp_timer > 0f)
 		{
 			GameUIManager gameUIManager = GameUIManager.get_instance();
-			if ((bool)gameUIManager)
+			if (gameUIManager)
 			{
 				gameUIManager.addTimer(get_x2_money_and_xp_timer, "x2 Coin/EXP");
 			}
@@ -528,7 +528,7 @@ public class BonusManager : MonoBehaviour
 
 	private void update_progress_bar(float current_mana)
 	{
-		if ((bool)m_bonus_progress_bar)
+		if (m_bonus_progress_bar)
 		{
 			float fraction = current_mana / get_max_display_mana();
 			m_bonus_progress_bar.Value = Mathf.Min(fraction, 1f);
@@ -558,7 +558,7 @@ public class BonusManager : MonoBehaviour
 	public bool activate_bonus(GameObject game_object)
 	{
 		BonusItem component = game_object.GetComponent<BonusItem>();
-		if ((bool)component)
+		if (component)
 		{
 			return activate_bonus(component.get_bonus_type(), false);
 		}
@@ -569,7 +569,7 @@ public class BonusManager : MonoBehaviour
 	public bool activate_bonus(BonusTypes bonus_type, bool check_can_activate_power)
 	{
 		SoundManager soundManager = SoundManager.get_instance();
-		if (check_can_activate_power && (bool)m_prize_claw_manager_ref && !m_prize_claw_manager_ref.can_activate_power())
+		if (check_can_activate_power && m_prize_claw_manager_ref && !m_prize_claw_manager_ref.can_activate_power())
 		{
 			return false;
 		}
@@ -585,7 +585,7 @@ public class BonusManager : MonoBehaviour
 		if (Mathf.CeilToInt((float)bonus_by_bonus_type.get_bonus_cost() * m_mana_cost_joystick_modifier) > m_current_mana)
 		{
 			Debug.Log(string.Concat("Can't afford power. Bonus Cost = ", bonus_by_bonus_type.get_bonus_cost(), "Player's coins = ", m_player_ref.get_current_bonus_currency()));
-			if ((bool)soundManager)
+			if (soundManager)
 			{
 				soundManager.play_sound(SoundItem.SoundEnum.SOUND_NO_MANA, false);
 			}
@@ -619,7 +619,7 @@ public class BonusManager : MonoBehaviour
 		increment_mana_maximum(max_mana_amount);
 		m_player_ref.increment_max_consumable_limit(max_consumable_amount);
 		Spawner spawner = Spawner.get_instance();
-		if ((bool)spawner)
+		if (spawner)
 		{
 			spawner.spawn_random_item_of_type(spawn_item_type, false);
 		}
@@ -716,12 +716,12 @@ public class BonusManager : MonoBehaviour
 			return;
 		}
 		BonusBomb component = gameObject.GetComponent<BonusBomb>();
-		if ((bool)component)
+		if (component)
 		{
-			if ((bool)m_prize_claw_manager_ref)
+			if (m_prize_claw_manager_ref)
 			{
 				PrizeClaw current_prize_claw = m_prize_claw_manager_ref.get_current_prize_claw();
-				if ((bool)current_prize_claw)
+				if (current_prize_claw)
 				{
 					m_powers_active[0] = true;
 					component.transform.position = current_prize_claw.get_grab_position().position;
@@ -732,7 +732,7 @@ public class BonusManager : MonoBehaviour
 				}
 			}
 			SoundManager soundManager = SoundManager.get_instance();
-			if ((bool)soundManager)
+			if (soundManager)
 			{
 				soundManager.play_sound(SoundItem.SoundEnum.SOUND_BOMB_POWER, false);
 			}
@@ -747,7 +747,7 @@ public class BonusManager : MonoBehaviour
 	{
 		BonusItemWithFloatModifier bonusItemWithFloatModifier = (BonusItemWithFloatModifier)get_bonus_by_bonus_type(BonusTypes.BONUS_STRONG_CLAW, 1);
 		m_strong_claw_fx = bonusItemWithFloatModifier.GetComponentInChildren<ParticleEmitter>();
-		if ((bool)m_prize_claw_manager_ref)
+		if (m_prize_claw_manager_ref)
 		{
 			m_strong_claw_fx.transform.parent = m_prize_claw_manager_ref.get_claw_parent_transform();
 			m_strong_claw_fx.transform.localPosition = Vector3.zero;
@@ -759,21 +759,21 @@ public class BonusManager : MonoBehaviour
 	private void strong_claw_bonus_logic()
 	{
 		m_power_unlocked_used = true;
-		if ((bool)m_prize_claw_manager_ref)
+		if (m_prize_claw_manager_ref)
 		{
 			BonusItemWithFloatModifier bonusItemWithFloatModifier = (BonusItemWithFloatModifier)get_bonus_by_bonus_type(BonusTypes.BONUS_STRONG_CLAW, 1);
-			if ((bool)bonusItemWithFloatModifier)
+			if (bonusItemWithFloatModifier)
 			{
 				m_powers_active[1] = true;
 				m_prize_claw_manager_ref.set_bonus_modifier(bonusItemWithFloatModifier.get_first_float());
 				MessageManager.display_message_static(MessageManager.MessageTypes.MSG_BONUS_STRONG_GRIP_POWER_USED);
 			}
 			SoundManager soundManager = SoundManager.get_instance();
-			if ((bool)soundManager)
+			if (soundManager)
 			{
 				soundManager.play_sound(SoundItem.SoundEnum.SOUND_IRON_GRIP_POWER, false);
 			}
-			if ((bool)m_strong_claw_fx)
+			if (m_strong_claw_fx)
 			{
 				m_strong_claw_fx.emit = true;
 			}
@@ -782,11 +782,11 @@ public class BonusManager : MonoBehaviour
 
 	private void disable_strong_claw_bonus()
 	{
-		if ((bool)m_prize_claw_manager_ref)
+		if (m_prize_claw_manager_ref)
 		{
 			m_prize_claw_manager_ref.set_bonus_modifier(1f);
 		}
-		if ((bool)m_strong_claw_fx)
+		if (m_strong_claw_fx)
 		{
 			m_strong_claw_fx.emit = false;
 		}
@@ -796,7 +796,7 @@ public class BonusManager : MonoBehaviour
 	private void tractor_beam_bonus_logic()
 	{
 		m_powers_active[2] = true;
-		if ((bool)m_prize_claw_manager_ref)
+		if (m_prize_claw_manager_ref)
 		{
 			m_prize_claw_manager_ref.register_claw_event_handler(disable_tractor_beam_bonus, PrizeClawManager.ClawEventEnum.CLAW_RETURNED);
 			m_prize_claw_manager_ref.register_claw_event_handler(disable_tractor_beam_bonus, PrizeClawManager.ClawEventEnum.CLAW_DROPPED_ITEM);
@@ -807,7 +807,7 @@ public class BonusManager : MonoBehaviour
 	private void disable_tractor_beam_bonus()
 	{
 		deactivate_power(BonusTypes.BONUS_TRACTOR_BEAM);
-		if ((bool)m_prize_claw_manager_ref)
+		if (m_prize_claw_manager_ref)
 		{
 			m_prize_claw_manager_ref.unregister_claw_event_handler(disable_tractor_beam_bonus, PrizeClawManager.ClawEventEnum.CLAW_RETURNED);
 			m_prize_claw_manager_ref.unregister_claw_event_handler(disable_tractor_beam_bonus, PrizeClawManager.ClawEventEnum.CLAW_DROPPED_ITEM);
@@ -817,7 +817,7 @@ public class BonusManager : MonoBehaviour
 	private void phase_out_bonus_init()
 	{
 		BonusItemWithFloatModifier bonusItemWithFloatModifier = (BonusItemWithFloatModifier)get_bonus_by_bonus_type(BonusTypes.BONUS_PHASE_OUT, 1);
-		if ((bool)bonusItemWithFloatModifier)
+		if (bonusItemWithFloatModifier)
 		{
 			m_phase_out_length = bonusItemWithFloatModifier.get_first_float();
 			m_phase_out_particle_emitter = bonusItemWithFloatModifier.GetComponentInChildren<ParticleEmitter>();
@@ -829,11 +829,11 @@ public class BonusManager : MonoBehaviour
 		m_powers_active[6] = true;
 		MessageManager.display_message_static(MessageManager.MessageTypes.MSG_BONUS_PHASE_OUT_POWER_USED);
 		GameClawz gameClawz = (GameClawz)GameBase.get_instance();
-		if ((bool)gameClawz)
+		if (gameClawz)
 		{
 			gameClawz.set_spawning_paused(true);
 		}
-		if ((bool)m_phase_out_particle_emitter)
+		if (m_phase_out_particle_emitter)
 		{
 			m_phase_out_particle_emitter.emit = true;
 		}
@@ -844,16 +844,16 @@ public class BonusManager : MonoBehaviour
 	{
 		yield return new WaitForSeconds(2f);
 		Spawner spawner = Spawner.get_instance();
-		if ((bool)spawner)
+		if (spawner)
 		{
 			spawner.destroy_all(true, false, false, false);
 		}
-		if ((bool)m_phase_out_particle_emitter)
+		if (m_phase_out_particle_emitter)
 		{
 			m_phase_out_particle_emitter.emit = false;
 		}
 		GameUIManager game_ui_manager = GameUIManager.get_instance();
-		if ((bool)game_ui_manager)
+		if (game_ui_manager)
 		{
 			game_ui_manager.addTimer(get_phase_out_time_remaining, "Phase Out");
 		}
@@ -874,7 +874,7 @@ public class BonusManager : MonoBehaviour
 	private void phase_out_bonus_reset()
 	{
 		GameClawz gameClawz = (GameClawz)GameBase.get_instance();
-		if ((bool)gameClawz)
+		if (gameClawz)
 		{
 			gameClawz.set_spawning_paused(false);
 			gameClawz.fill_world(PuzzleManager.get_instance(), CollectionSetManager.get_instance());
@@ -894,12 +894,12 @@ public class BonusManager : MonoBehaviour
 	{
 		float black_hole_duration = 1f;
 		GameObject black_hole_mesh = null;
-		if ((bool)game_clawz && (bool)spawner)
+		if (game_clawz && spawner)
 		{
 			game_clawz.set_spawning_paused(true);
 			spawner.set_all_objects_interactive(false);
 			BonusItemWithFloatModifier bonus_item_with_float = (BonusItemWithFloatModifier)get_bonus_by_bonus_type(BonusTypes.BONUS_BLACK_HOLE, 1);
-			if ((bool)bonus_item_with_float)
+			if (bonus_item_with_float)
 			{
 				black_hole_duration = bonus_item_with_float.get_first_float();
 				foreach (Transform item in bonus_item_with_float.transform)
@@ -909,7 +909,7 @@ public class BonusManager : MonoBehaviour
 						black_hole_mesh = item.gameObject;
 					}
 				}
-				if ((bool)black_hole_mesh)
+				if (black_hole_mesh)
 				{
 					black_hole_mesh.gameObject.active = true;
 					black_hole_mesh.transform.parent = spawner.transform;
@@ -928,7 +928,7 @@ public class BonusManager : MonoBehaviour
 				spawner.transform.Rotate(0f, 4f, 0f);
 				yield return new WaitForEndOfFrame();
 			}
-			if ((bool)black_hole_mesh)
+			if (black_hole_mesh)
 			{
 				black_hole_mesh.gameObject.active = false;
 			}
@@ -936,7 +936,7 @@ public class BonusManager : MonoBehaviour
 			spawner.transform.localRotation = Quaternion.identity;
 			spawner.transform.localScale = Vector3.one;
 			spawner.set_all_objects_interactive(true);
-			if ((bool)black_hole_mesh)
+			if (black_hole_mesh)
 			{
 				black_hole_mesh.transform.parent = bonus_item_with_float.transform;
 			}
@@ -956,7 +956,7 @@ public class BonusManager : MonoBehaviour
 	private void toss_a_prize_bonus_init()
 	{
 		BonusItemWithGameObject bonusItemWithGameObject = (BonusItemWithGameObject)get_bonus_by_bonus_type(BonusTypes.BONUS_TOSS_A_PRIZE);
-		if ((bool)bonusItemWithGameObject)
+		if (bonusItemWithGameObject)
 		{
 			m_toss_a_prize_destination = bonusItemWithGameObject.get_first_game_object().transform;
 		}
@@ -964,18 +964,18 @@ public class BonusManager : MonoBehaviour
 
 	private void laser_sight_bonus_init()
 	{
-		if ((bool)m_prize_claw_manager_ref)
+		if (m_prize_claw_manager_ref)
 		{
 			m_prize_claw_manager_ref.register_claw_event_handler(disable_laser_sight, PrizeClawManager.ClawEventEnum.CLAW_LOWERING);
 		}
 		BonusItemWithGameObject bonusItemWithGameObject = (BonusItemWithGameObject)get_bonus_by_bonus_type(BonusTypes.BONUS_LASER_SIGHT, 1);
-		if ((bool)bonusItemWithGameObject)
+		if (bonusItemWithGameObject)
 		{
 			GameObject first_game_object = bonusItemWithGameObject.get_first_game_object();
-			if ((bool)first_game_object)
+			if (first_game_object)
 			{
 				m_laser = first_game_object.GetComponent<Laser>();
-				if ((bool)m_laser)
+				if (m_laser)
 				{
 					m_laser.init();
 					disable_laser_sight();
@@ -988,13 +988,13 @@ public class BonusManager : MonoBehaviour
 	{
 		m_power_unlocked_used = true;
 		MessageManager.display_message_static(MessageManager.MessageTypes.MSG_BONUS_LASER_POWER_USED);
-		if ((bool)m_laser)
+		if (m_laser)
 		{
 			m_laser.set_laser_enabled(true);
 		}
 		m_powers_active[4] = true;
 		SoundManager soundManager = SoundManager.get_instance();
-		if ((bool)soundManager)
+		if (soundManager)
 		{
 			soundManager.play_sound(SoundItem.SoundEnum.SOUND_LASER_POWER, false);
 		}
@@ -1004,7 +1004,7 @@ public class BonusManager : MonoBehaviour
 	{
 		if (m_powers_active[4])
 		{
-			if ((bool)m_laser)
+			if (m_laser)
 			{
 				m_laser.set_laser_enabled(false);
 			}
@@ -1014,7 +1014,7 @@ public class BonusManager : MonoBehaviour
 
 	private void magnet_claw_bonus_init()
 	{
-		if ((bool)m_prize_claw_manager_ref)
+		if (m_prize_claw_manager_ref)
 		{
 			m_prize_claw_manager_ref.register_claw_event_handler(disable_magnet_claw_returned, PrizeClawManager.ClawEventEnum.CLAW_RETURNED);
 			m_prize_claw_manager_ref.register_claw_event_handler(disable_magnet_claw_dropped, PrizeClawManager.ClawEventEnum.CLAW_DROPPED_ITEM);
@@ -1029,12 +1029,12 @@ public class BonusManager : MonoBehaviour
 		MessageManager.display_message_static(MessageManager.MessageTypes.MSG_BONUS_MAGNET_CLAW_POWER_USED);
 		m_powers_active[8] = true;
 		BonusItemWithGameObject bonusItemWithGameObject = (BonusItemWithGameObject)get_bonus_by_bonus_type(BonusTypes.BONUS_MAGNET_CLAW, 1);
-		if ((bool)bonusItemWithGameObject && (bool)bonusItemWithGameObject.get_first_game_object())
+		if (bonusItemWithGameObject && bonusItemWithGameObject.get_first_game_object())
 		{
 			bonusItemWithGameObject.get_first_game_object().active = true;
 		}
 		SoundManager soundManager = SoundManager.get_instance();
-		if ((bool)soundManager)
+		if (soundManager)
 		{
 			soundManager.play_sound(SoundItem.SoundEnum.SOUND_MAGNET_POWER, false);
 		}
@@ -1054,7 +1054,7 @@ public class BonusManager : MonoBehaviour
 	{
 		deactivate_power(BonusTypes.BONUS_MAGNET_CLAW);
 		BonusItemWithGameObject bonusItemWithGameObject = (BonusItemWithGameObject)get_bonus_by_bonus_type(BonusTypes.BONUS_MAGNET_CLAW, 1);
-		if ((bool)bonusItemWithGameObject && (bool)bonusItemWithGameObject.get_first_game_object())
+		if (bonusItemWithGameObject && bonusItemWithGameObject.get_first_game_object())
 		{
 			bonusItemWithGameObject.get_first_game_object().active = false;
 			for (int i = 0; i <= 3 && i < m_magnet_claw_tagged_items.Count; i++)
@@ -1067,7 +1067,7 @@ public class BonusManager : MonoBehaviour
 
 	private void turn_off_magnet_claw_on_object(ItemBase item, float time_before_resize)
 	{
-		if ((bool)item)
+		if (item)
 		{
 			item.transform.parent = Spawner.get_instance().transform;
 			item.rigidbody.velocity = Vector3.zero;
@@ -1082,7 +1082,7 @@ public class BonusManager : MonoBehaviour
 
 	private void anti_gravity_bonus_init()
 	{
-		if ((bool)m_prize_claw_manager_ref)
+		if (m_prize_claw_manager_ref)
 		{
 			m_prize_claw_manager_ref.register_claw_event_handler(anti_gravity_bonus_change_weight, PrizeClawManager.ClawEventEnum.CLAW_GRABBED);
 			m_prize_claw_manager_ref.register_claw_event_handler(anti_gravity_bonus_reset_weight, PrizeClawManager.ClawEventEnum.CLAW_RETURNED);
@@ -1100,10 +1100,10 @@ public class BonusManager : MonoBehaviour
 		if (m_powers_active[5])
 		{
 			PrizeClaw current_prize_claw = m_prize_claw_manager_ref.get_current_prize_claw();
-			if ((bool)current_prize_claw)
+			if (current_prize_claw)
 			{
 				m_stored_item = current_prize_claw.get_held_item();
-				if ((bool)m_stored_item)
+				if (m_stored_item)
 				{
 					m_stored_item_weight = m_stored_item.get_item_weight();
 					ItemBase.ItemWeight item_weight = (ItemBase.ItemWeight)Mathf.Max((int)(m_stored_item_weight - 1), 0);
@@ -1118,7 +1118,7 @@ public class BonusManager : MonoBehaviour
 		if (m_powers_active[5])
 		{
 			deactivate_power(BonusTypes.BONUS_ANTI_GRAVITY);
-			if ((bool)m_stored_item)
+			if (m_stored_item)
 			{
 				m_stored_item.set_item_weight(m_stored_item_weight);
 				m_stored_item = null;
@@ -1150,7 +1150,7 @@ public class BonusManager : MonoBehaviour
 	private IEnumerator special_item_green_coroutine()
 	{
 		Spawner spawner = Spawner.get_instance();
-		if ((bool)spawner)
+		if (spawner)
 		{
 			int i = 0;
 			while (i < m_special_item_num_coin_shower)
@@ -1184,7 +1184,7 @@ public class BonusManager : MonoBehaviour
 	private void special_item_red_logic()
 	{
 		Player player = Player.get_instance();
-		if ((bool)player)
+		if (player)
 		{
 			player.gain_xp(m_special_item_extra_xp, true);
 		}
@@ -1196,7 +1196,7 @@ public class BonusManager : MonoBehaviour
 	private void special_item_purple_logic()
 	{
 		Player player = Player.get_instance();
-		if ((bool)player)
+		if (player)
 		{
 			player.increment_current_consumable(m_special_item_bonus_grabs, false);
 		}
@@ -1210,12 +1210,12 @@ public class BonusManager : MonoBehaviour
 		MessageManager.display_message_static(MessageManager.MessageTypes.MSG_GEM_COLLECTED);
 		MessageManager.display_message_static(MessageManager.MessageTypes.MSG_FAST_CLAW);
 		m_special_item_fast_claw_timer += m_special_item_fast_claw_duration;
-		if ((bool)m_prize_claw_manager_ref)
+		if (m_prize_claw_manager_ref)
 		{
 			m_prize_claw_manager_ref.set_fast_claw_factor(m_special_item_fast_claw_factor);
 		}
 		GameUIManager gameUIManager = GameUIManager.get_instance();
-		if ((bool)gameUIManager)
+		if (gameUIManager)
 		{
 			gameUIManager.addTimer(get_fast_claw_timer, "Fast Claw");
 		}
@@ -1232,7 +1232,7 @@ public class BonusManager : MonoBehaviour
 		m_x2_money_and_xp_active = true;
 		m_x2_money_and_xp_timer += m_x2_money_and_xp_duration;
 		GameUIManager gameUIManager = GameUIManager.get_instance();
-		if ((bool)gameUIManager)
+		if (gameUIManager)
 		{
 			gameUIManager.addTimer(get_x2_money_and_xp_timer, "x2 Coin/EXP");
 		}
@@ -1302,7 +1302,7 @@ public class BonusManager : MonoBehaviour
 				MessageManager.display_message_static(message_type_to_display_constantly);
 				time = 0f;
 			}
-			if ((!game_ui_manager || ((bool)game_ui_manager && game_ui_manager.is_main_panel_active())) && m_prize_claw_manager_ref.can_activate_power() && InputHelper.get_touch_count() > 0 && InputHelper.get_touch_phase(0) == TouchPhase.Began)
+			if ((!game_ui_manager || (game_ui_manager && game_ui_manager.is_main_panel_active())) && m_prize_claw_manager_ref.can_activate_power() && InputHelper.get_touch_count() > 0 && InputHelper.get_touch_phase(0) == TouchPhase.Began)
 			{
 				Ray ray = InputHelper.get_screen_point_to_ray();
 				RaycastHit hitInfo;
@@ -1324,7 +1324,7 @@ public class BonusManager : MonoBehaviour
 
 	private IEnumerator toss_a_prize_coroutine(GameObject prize_to_toss)
 	{
-		if ((bool)prize_to_toss)
+		if (prize_to_toss)
 		{
 			prize_to_toss.rigidbody.isKinematic = true;
 			Vector3 start_position = prize_to_toss.transform.position;
@@ -1341,7 +1341,7 @@ public class BonusManager : MonoBehaviour
 				prize_to_toss.transform.position = lerped_position + Vector3.up * additional_height;
 				yield return new WaitForEndOfFrame();
 			}
-			if ((bool)prize_to_toss)
+			if (prize_to_toss)
 			{
 				prize_to_toss.rigidbody.isKinematic = false;
 			}
@@ -1386,11 +1386,11 @@ public class BonusManager : MonoBehaviour
 
 	public IEnumerator tractor_beam_bonus_coroutine(GameObject target)
 	{
-		if ((bool)target)
+		if (target)
 		{
 			m_tractor_beam_claw_in_position = false;
 			BonusItemWithFloatModifier bonus_item_with_float = (BonusItemWithFloatModifier)get_bonus_by_bonus_type(BonusTypes.BONUS_TRACTOR_BEAM, 1);
-			if ((bool)bonus_item_with_float && (bool)m_prize_claw_manager_ref)
+			if (bonus_item_with_float && m_prize_claw_manager_ref)
 			{
 				m_prize_claw_manager_ref.go_to_position(target.transform.position, tractor_beam_bonus_claw_in_position);
 				while (!m_tractor_beam_claw_in_position)
@@ -1403,7 +1403,7 @@ public class BonusManager : MonoBehaviour
 				Vector3 start_pos = target.transform.position;
 				Vector3 end_pos = m_prize_claw_manager_ref.get_grab_position();
 				ParticleEmitter beam_fx = bonus_item_with_float.GetComponentInChildren<ParticleEmitter>();
-				if ((bool)beam_fx)
+				if (beam_fx)
 				{
 					beam_fx.transform.position = end_pos;
 					beam_fx.emit = true;
@@ -1416,7 +1416,7 @@ public class BonusManager : MonoBehaviour
 					t += Time.fixedDeltaTime * time_multiplier;
 				}
 				target.rigidbody.isKinematic = false;
-				if ((bool)beam_fx)
+				if (beam_fx)
 				{
 					beam_fx.emit = false;
 				}
@@ -1424,7 +1424,7 @@ public class BonusManager : MonoBehaviour
 			ItemBase item_base = target.GetComponent<ItemBase>();
 			PrizeClaw current_claw = m_prize_claw_manager_ref.get_current_prize_claw();
 			m_prize_claw_manager_ref.set_force_grab(bonus_item_with_float.get_first_float());
-			if ((bool)item_base && (bool)current_claw)
+			if (item_base && current_claw)
 			{
 				current_claw.attach_object(item_base);
 				item_base.start_grabbed_coroutines(current_claw.get_grab_position(), 0.4f);
@@ -1446,7 +1446,7 @@ public class BonusManager : MonoBehaviour
 
 		public void calc_distance(Vector3 grab_position)
 		{
-			if ((bool)m_magnet_item_ref)
+			if (m_magnet_item_ref)
 			{
 				Vector3 offset = grab_position - m_magnet_item_ref.transform.position;
 				m_distance_squared_from_grab_point = offset.sqrMagnitude;
