@@ -161,7 +161,7 @@ public class BonusManager : MonoBehaviour
 
 	public void init(CollectionSetManager csm, Player player, PrizeClawManager prize_claw_manager)
 	{
-		m_powers_active = new bool[19];
+		m_powers_active = new bool[(int)BonusTypes.BONUS_SIZE];
 		for (int i = 0; i < m_powers_active.Length; i++)
 		{
 			m_powers_active[i] = false;
@@ -241,7 +241,7 @@ public class BonusManager : MonoBehaviour
 		}
 		m_player_ref = player;
 		m_prize_claw_manager_ref = prize_claw_manager;
-		m_bonus_logic = new bonus_logic_delegate[19];
+		m_bonus_logic = new bonus_logic_delegate[(int)BonusTypes.BONUS_SIZE];
 		init_bonus(BonusTypes.BONUS_BOMB, bomb_bonus_logic, null, false);
 		init_bonus(BonusTypes.BONUS_TRACTOR_BEAM, tractor_beam_bonus_logic, null, false);
 		init_bonus(BonusTypes.BONUS_STRONG_CLAW, strong_claw_bonus_logic, strong_claw_bonus_init, false);
@@ -723,7 +723,7 @@ public class BonusManager : MonoBehaviour
 				PrizeClaw current_prize_claw = m_prize_claw_manager_ref.get_current_prize_claw();
 				if (current_prize_claw)
 				{
-					m_powers_active[0] = true;
+					m_powers_active[(int)BonusTypes.BONUS_BOMB] = true;
 					component.transform.position = current_prize_claw.get_grab_position().position;
 					Vector3 position = component.transform.position;
 					position.y -= current_prize_claw.get_drop_distance() * 0.9f;
@@ -764,7 +764,7 @@ public class BonusManager : MonoBehaviour
 			BonusItemWithFloatModifier bonusItemWithFloatModifier = (BonusItemWithFloatModifier)get_bonus_by_bonus_type(BonusTypes.BONUS_STRONG_CLAW, 1);
 			if (bonusItemWithFloatModifier)
 			{
-				m_powers_active[1] = true;
+				m_powers_active[(int)BonusTypes.BONUS_STRONG_CLAW] = true;
 				m_prize_claw_manager_ref.set_bonus_modifier(bonusItemWithFloatModifier.get_first_float());
 				MessageManager.display_message_static(MessageManager.MessageTypes.MSG_BONUS_STRONG_GRIP_POWER_USED);
 			}
@@ -795,7 +795,7 @@ public class BonusManager : MonoBehaviour
 
 	private void tractor_beam_bonus_logic()
 	{
-		m_powers_active[2] = true;
+		m_powers_active[(int)BonusTypes.BONUS_TRACTOR_BEAM] = true;
 		if (m_prize_claw_manager_ref)
 		{
 			m_prize_claw_manager_ref.register_claw_event_handler(disable_tractor_beam_bonus, PrizeClawManager.ClawEventEnum.CLAW_RETURNED);
@@ -826,7 +826,7 @@ public class BonusManager : MonoBehaviour
 
 	private void phase_out_bonus_logic()
 	{
-		m_powers_active[6] = true;
+		m_powers_active[(int)BonusTypes.BONUS_PHASE_OUT] = true;
 		MessageManager.display_message_static(MessageManager.MessageTypes.MSG_BONUS_PHASE_OUT_POWER_USED);
 		GameClawz gameClawz = (GameClawz)GameBase.get_instance();
 		if (gameClawz)
@@ -884,7 +884,7 @@ public class BonusManager : MonoBehaviour
 
 	private void black_hole_bonus_logic()
 	{
-		m_powers_active[7] = true;
+		m_powers_active[(int)BonusTypes.BONUS_BLACK_HOLE] = true;
 		GameClawz gameClawz = (GameClawz)GameBase.get_instance();
 		Spawner spawner = Spawner.get_instance();
 		StartCoroutine(black_hole_bonus_coroutine(gameClawz, spawner));
@@ -949,7 +949,7 @@ public class BonusManager : MonoBehaviour
 	private void toss_a_prize_bonus_logic()
 	{
 		m_power_unlocked_used = true;
-		m_powers_active[3] = true;
+		m_powers_active[(int)BonusTypes.BONUS_TOSS_A_PRIZE] = true;
 		StartCoroutine(wait_for_input_coroutine(toss_a_prize_coroutine, MessageManager.MessageTypes.MSG_BONUS_FLICK_POWER_USED));
 	}
 
@@ -992,7 +992,7 @@ public class BonusManager : MonoBehaviour
 		{
 			m_laser.set_laser_enabled(true);
 		}
-		m_powers_active[4] = true;
+		m_powers_active[(int)BonusTypes.BONUS_LASER_SIGHT] = true;
 		SoundManager soundManager = SoundManager.get_instance();
 		if (soundManager)
 		{
@@ -1002,7 +1002,7 @@ public class BonusManager : MonoBehaviour
 
 	private void disable_laser_sight()
 	{
-		if (m_powers_active[4])
+		if (m_powers_active[(int)BonusTypes.BONUS_LASER_SIGHT])
 		{
 			if (m_laser)
 			{
@@ -1027,7 +1027,7 @@ public class BonusManager : MonoBehaviour
 	{
 		m_power_unlocked_used = true;
 		MessageManager.display_message_static(MessageManager.MessageTypes.MSG_BONUS_MAGNET_CLAW_POWER_USED);
-		m_powers_active[8] = true;
+		m_powers_active[(int)BonusTypes.BONUS_MAGNET_CLAW] = true;
 		BonusItemWithGameObject bonusItemWithGameObject = (BonusItemWithGameObject)get_bonus_by_bonus_type(BonusTypes.BONUS_MAGNET_CLAW, 1);
 		if (bonusItemWithGameObject && bonusItemWithGameObject.get_first_game_object())
 		{
@@ -1057,7 +1057,7 @@ public class BonusManager : MonoBehaviour
 		if (bonusItemWithGameObject && bonusItemWithGameObject.get_first_game_object())
 		{
 			bonusItemWithGameObject.get_first_game_object().active = false;
-			for (int i = 0; i <= 3 && i < m_magnet_claw_tagged_items.Count; i++)
+			for (int i = 0; i <= c_magnet_max_pickups && i < m_magnet_claw_tagged_items.Count; i++)
 			{
 				turn_off_magnet_claw_on_object(m_magnet_claw_tagged_items[i].m_magnet_item_ref, time_before_resize);
 			}
@@ -1092,12 +1092,12 @@ public class BonusManager : MonoBehaviour
 
 	private void anti_gravity_bonus_logic()
 	{
-		m_powers_active[5] = true;
+		m_powers_active[(int)BonusTypes.BONUS_ANTI_GRAVITY] = true;
 	}
 
 	private void anti_gravity_bonus_change_weight()
 	{
-		if (m_powers_active[5])
+		if (m_powers_active[(int)BonusTypes.BONUS_ANTI_GRAVITY])
 		{
 			PrizeClaw current_prize_claw = m_prize_claw_manager_ref.get_current_prize_claw();
 			if (current_prize_claw)
@@ -1115,7 +1115,7 @@ public class BonusManager : MonoBehaviour
 
 	private void anti_gravity_bonus_reset_weight()
 	{
-		if (m_powers_active[5])
+		if (m_powers_active[(int)BonusTypes.BONUS_ANTI_GRAVITY])
 		{
 			deactivate_power(BonusTypes.BONUS_ANTI_GRAVITY);
 			if (m_stored_item)
@@ -1128,7 +1128,7 @@ public class BonusManager : MonoBehaviour
 
 	public bool is_magnet_claw_enabled()
 	{
-		return m_powers_active[8];
+		return m_powers_active[(int)BonusTypes.BONUS_MAGNET_CLAW];
 	}
 
 	private void special_item_blue_logic()
@@ -1136,14 +1136,14 @@ public class BonusManager : MonoBehaviour
 		increment_mana(m_special_item_num_extra_mana);
 		MessageManager.display_message_static(MessageManager.MessageTypes.MSG_GEM_COLLECTED);
 		MessageManager.display_message_static(MessageManager.MessageTypes.MSG_BONUS_MANA);
-		m_powers_active[13] = false;
+		m_powers_active[(int)BonusTypes.BONUS_SPECIAL_ITEM_BLUE] = false;
 	}
 
 	private void special_item_green_logic()
 	{
 		MessageManager.display_message_static(MessageManager.MessageTypes.MSG_GEM_COLLECTED);
 		MessageManager.display_message_static(MessageManager.MessageTypes.MSG_COIN_SHOWER);
-		m_powers_active[16] = false;
+		m_powers_active[(int)BonusTypes.BONUS_SPECIAL_ITEM_GREEN] = false;
 		StartCoroutine(special_item_green_coroutine());
 	}
 
@@ -1190,7 +1190,7 @@ public class BonusManager : MonoBehaviour
 		}
 		MessageManager.display_message_static(MessageManager.MessageTypes.MSG_GEM_COLLECTED);
 		MessageManager.display_message_static(MessageManager.MessageTypes.MSG_EXTRA_XP);
-		m_powers_active[14] = false;
+		m_powers_active[(int)BonusTypes.BONUS_SPECIAL_ITEM_RED] = false;
 	}
 
 	private void special_item_purple_logic()
@@ -1202,7 +1202,7 @@ public class BonusManager : MonoBehaviour
 		}
 		MessageManager.display_message_static(MessageManager.MessageTypes.MSG_GEM_COLLECTED);
 		MessageManager.display_message_static(MessageManager.MessageTypes.MSG_EXTRA_GRABS);
-		m_powers_active[15] = false;
+		m_powers_active[(int)BonusTypes.BONUS_SPECIAL_ITEM_PURPLE] = false;
 	}
 
 	private void special_item_white_logic()
@@ -1250,7 +1250,7 @@ public class BonusManager : MonoBehaviour
 
 	public void register_magnet_claw_hit(ItemBase item)
 	{
-		if (m_powers_active[8])
+		if (m_powers_active[(int)BonusTypes.BONUS_MAGNET_CLAW])
 		{
 			MagnetSortableReference reference = new MagnetSortableReference(item);
 			m_magnet_claw_tagged_items.Add(reference);
@@ -1259,7 +1259,7 @@ public class BonusManager : MonoBehaviour
 
 	private void magnet_claw_attach_tagged_items()
 	{
-		if (!m_powers_active[8] || !m_prize_claw_manager_ref)
+		if (!m_powers_active[(int)BonusTypes.BONUS_MAGNET_CLAW] || !m_prize_claw_manager_ref)
 		{
 			return;
 		}
@@ -1275,7 +1275,7 @@ public class BonusManager : MonoBehaviour
 			return;
 		}
 		current_prize_claw.get_held_item().set_collected_at_top(false);
-		for (int i = 0; i <= 3 && i < m_magnet_claw_tagged_items.Count; i++)
+		for (int i = 0; i <= c_magnet_max_pickups && i < m_magnet_claw_tagged_items.Count; i++)
 		{
 			if (current_prize_claw.get_held_item() != m_magnet_claw_tagged_items[i].m_magnet_item_ref)
 			{
@@ -1329,14 +1329,14 @@ public class BonusManager : MonoBehaviour
 			prize_to_toss.rigidbody.isKinematic = true;
 			Vector3 start_position = prize_to_toss.transform.position;
 			float height_diff = m_toss_a_prize_destination.position.y - start_position.y;
-			for (float cur_time = 0f; cur_time <= 1.25f; cur_time += Time.deltaTime)
+			for (float cur_time = 0f; cur_time <= c_toss_a_prize_duration; cur_time += Time.deltaTime)
 			{
 				if (!prize_to_toss)
 				{
 					break;
 				}
-				float scaled_time = cur_time / 1.25f;
-				float additional_height = calc_tragectory(scaled_time, 0f, 0.5f, height_diff);
+				float scaled_time = cur_time / c_toss_a_prize_duration;
+				float additional_height = calc_tragectory(scaled_time, 0f, c_toss_a_prize_height, height_diff);
 				Vector3 lerped_position = Vector3.Lerp(start_position, m_toss_a_prize_destination.position, scaled_time);
 				prize_to_toss.transform.position = lerped_position + Vector3.up * additional_height;
 				yield return new WaitForEndOfFrame();
