@@ -190,11 +190,11 @@ public class BonusManager : MonoBehaviour
 			{
 				continue;
 			}
-			foreach (CollectionSet collection_sets in csm.get_collection_sets())
+			foreach (CollectionSet collection_set in csm.get_collection_sets())
 			{
-				if (bonusItem.get_bonus_type() == collection_sets.get_associated_bonus_type())
+				if (bonusItem.get_bonus_type() == collection_set.get_associated_bonus_type())
 				{
-					associated_collection_id = collection_sets.get_identifier();
+					associated_collection_id = collection_set.get_identifier();
 					break;
 				}
 			}
@@ -356,10 +356,10 @@ public class BonusManager : MonoBehaviour
 
 	public int find_collection_set_id_for_bonus_type(BonusTypes bonus_type)
 	{
-		BonusItem bonus_by_bonus_type = get_bonus_by_bonus_type(bonus_type);
-		if (bonus_by_bonus_type)
+		BonusItem bonus_item = get_bonus_by_bonus_type(bonus_type);
+		if (bonus_item)
 		{
-			return bonus_by_bonus_type.get_associated_collection_id();
+			return bonus_item.get_associated_collection_id();
 		}
 		return -1;
 	}
@@ -395,10 +395,10 @@ public class BonusManager : MonoBehaviour
 
 	public BonusTypes find_bonus_type_for_collection_set_id(int collection_set_id)
 	{
-		BonusItem bonus_by_collection_set_id = get_bonus_by_collection_set_id(collection_set_id);
-		if (bonus_by_collection_set_id)
+		BonusItem bonus_item = get_bonus_by_collection_set_id(collection_set_id);
+		if (bonus_item)
 		{
-			return bonus_by_collection_set_id.get_bonus_type();
+			return bonus_item.get_bonus_type();
 		}
 		return BonusTypes.BONUS_NONE;
 	}
@@ -557,10 +557,10 @@ public class BonusManager : MonoBehaviour
 
 	public bool activate_bonus(GameObject game_object)
 	{
-		BonusItem component = game_object.GetComponent<BonusItem>();
-		if (component)
+		BonusItem bonus_item = game_object.GetComponent<BonusItem>();
+		if (bonus_item)
 		{
-			return activate_bonus(component.get_bonus_type(), false);
+			return activate_bonus(bonus_item.get_bonus_type(), false);
 		}
 		Debug.LogError("Trying to called activate_bonus with an object that doesn't have component BonusItem");
 		return false;
@@ -573,8 +573,8 @@ public class BonusManager : MonoBehaviour
 		{
 			return false;
 		}
-		BonusItem bonus_by_bonus_type = get_bonus_by_bonus_type(bonus_type);
-		if (bonus_by_bonus_type == null)
+		BonusItem bonus_item = get_bonus_by_bonus_type(bonus_type);
+		if (bonus_item == null)
 		{
 			return false;
 		}
@@ -582,9 +582,9 @@ public class BonusManager : MonoBehaviour
 		{
 			return false;
 		}
-		if (Mathf.CeilToInt((float)bonus_by_bonus_type.get_bonus_cost() * m_mana_cost_joystick_modifier) > m_current_mana)
+		if (Mathf.CeilToInt(bonus_item.get_bonus_cost() * m_mana_cost_joystick_modifier) > m_current_mana)
 		{
-			Debug.Log(string.Concat("Can't afford power. Bonus Cost = ", bonus_by_bonus_type.get_bonus_cost(), "Player's coins = ", m_player_ref.get_current_bonus_currency()));
+			Debug.Log(string.Concat("Can't afford power. Bonus Cost = ", bonus_item.get_bonus_cost(), "Player's coins = ", m_player_ref.get_current_bonus_currency()));
 			if (soundManager)
 			{
 				soundManager.play_sound(SoundItem.SoundEnum.SOUND_NO_MANA, false);
@@ -597,7 +597,7 @@ public class BonusManager : MonoBehaviour
 			{
 				return false;
 			}
-			if (!try_spend_mana(Mathf.CeilToInt((float)bonus_by_bonus_type.get_bonus_cost() * m_mana_cost_joystick_modifier)))
+			if (!try_spend_mana(Mathf.CeilToInt(bonus_item.get_bonus_cost() * m_mana_cost_joystick_modifier)))
 			{
 				Debug.LogError("failed spending mana!");
 			}
@@ -705,18 +705,18 @@ public class BonusManager : MonoBehaviour
 	private void bomb_bonus_logic()
 	{
 		m_power_unlocked_used = true;
-		BonusItemWithPrefab bonus_by_bonus_type = (BonusItemWithPrefab)get_bonus_by_bonus_type(BonusTypes.BONUS_BOMB, 1);
-		if (!bonus_by_bonus_type)
+		BonusItemWithPrefab bomb_bonus = (BonusItemWithPrefab)get_bonus_by_bonus_type(BonusTypes.BONUS_BOMB, 1);
+		if (!bomb_bonus)
 		{
 			return;
 		}
-		GameObject gameObject = bonus_by_bonus_type.instantiate_first_object();
-		if (!gameObject)
+		GameObject bomb_object = bomb_bonus.instantiate_first_object();
+		if (!bomb_object)
 		{
 			return;
 		}
-		BonusBomb component = gameObject.GetComponent<BonusBomb>();
-		if (component)
+		BonusBomb bomb = bomb_object.GetComponent<BonusBomb>();
+		if (bomb)
 		{
 			if (m_prize_claw_manager_ref)
 			{
@@ -724,11 +724,11 @@ public class BonusManager : MonoBehaviour
 				if (current_prize_claw)
 				{
 					m_powers_active[(int)BonusTypes.BONUS_BOMB] = true;
-					component.transform.position = current_prize_claw.get_grab_position().position;
-					Vector3 position = component.transform.position;
+					bomb.transform.position = current_prize_claw.get_grab_position().position;
+					Vector3 position = bomb.transform.position;
 					position.y -= current_prize_claw.get_drop_distance() * 0.9f;
-					component.init(position);
-					m_bomb_in_scene = component;
+					bomb.init(position);
+					m_bomb_in_scene = bomb;
 				}
 			}
 			SoundManager soundManager = SoundManager.get_instance();
@@ -739,7 +739,7 @@ public class BonusManager : MonoBehaviour
 		}
 		else
 		{
-			UnityEngine.Object.Destroy(gameObject);
+			UnityEngine.Object.Destroy(bomb_object);
 		}
 	}
 
@@ -902,11 +902,11 @@ public class BonusManager : MonoBehaviour
 			if (bonus_item_with_float)
 			{
 				black_hole_duration = bonus_item_with_float.get_first_float();
-				foreach (Transform item in bonus_item_with_float.transform)
+				foreach (Transform child in bonus_item_with_float.transform)
 				{
-					if (item.name.Contains("Mesh"))
+					if (child.name.Contains("Mesh"))
 					{
-						black_hole_mesh = item.gameObject;
+						black_hole_mesh = child.gameObject;
 					}
 				}
 				if (black_hole_mesh)
@@ -1373,7 +1373,7 @@ public class BonusManager : MonoBehaviour
 			start_tangent = 0f;
 			end_tangent = -0.75f;
 		}
-		float local_time = scaled_time - (float)segment;
+		float local_time = scaled_time - segment;
 		float start_weight = start_tangent - (end_value - start_value);
 		float end_weight = 0f - end_tangent - (end_value - start_value);
 		return (1f - local_time) * start_value + local_time * end_value + local_time * (1f - local_time) * (start_weight * (1f - local_time) + end_weight * local_time);
