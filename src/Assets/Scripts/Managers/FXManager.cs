@@ -59,7 +59,7 @@ public class FXManager : MonoBehaviour {
 		if(m_fx_array.Length > 0)
 		{
 			// FX_PUZZLE
-			int index = 0;
+			int index = (int)FXManager.FXTypes.FX_PUZZLE;
 			m_fx_array[index] = m_puzzle_fx.GetComponent<ParticleEmitter>();
 			m_time_to_live[index] = 0;
 			m_uses_time_to_live[index] = false;
@@ -74,7 +74,7 @@ public class FXManager : MonoBehaviour {
 			m_default_max_emission[index] = m_fx_array[index].maxEmission;		
 			
 			// FX_LEVEL_UP
-			index = 1;
+			index = (int)FXManager.FXTypes.FX_LEVEL_UP;
 			m_fx_array[index] = m_level_fx.GetComponent<ParticleEmitter>();
 			m_time_to_live[index] = 0;
 			m_uses_time_to_live[index] = true;
@@ -82,7 +82,7 @@ public class FXManager : MonoBehaviour {
 			m_default_max_emission[index] = m_fx_array[index].maxEmission;			
 			
 			// FX_COIN_COLLECTED
-			index = 2;
+			index = (int)FXManager.FXTypes.FX_COIN_COLLECTED;
 			m_fx_array[index] = m_coin_collected_fx.GetComponent<ParticleEmitter>();
 			m_time_to_live[index] = 0;
 			m_uses_time_to_live[index] = true;
@@ -90,7 +90,7 @@ public class FXManager : MonoBehaviour {
 			m_default_max_emission[index] = m_fx_array[index].maxEmission;
 			
 			// FX_ITEM_COLLECTED
-			index = 3;
+			index = (int)FXManager.FXTypes.FX_ITEM_COLLECTED;
 			m_fx_array[index] = m_item_collected_fx.GetComponent<ParticleEmitter>();
 			m_time_to_live[index] = 0;
 			m_uses_time_to_live[index] = true;
