@@ -518,10 +518,10 @@ public class BonusManager : MonoBehaviour
 		m_x2_money_and_xp_timer = PlayerPrefs.GetFloat("BonusManager::scene_" + scene + "::x2_money_and_xp_timer", 0f);
 		if (m_x2_money_and_xp_timer > 0f)
 		{
-			GameUIManager gameUIManager = GameUIManager.get_instance();
-			if (gameUIManager)
+			GameUIManager game_ui_manager = GameUIManager.get_instance();
+			if (game_ui_manager)
 			{
-				gameUIManager.addTimer(get_x2_money_and_xp_timer, "x2 Coin/EXP");
+				game_ui_manager.addTimer(get_x2_money_and_xp_timer, "x2 Coin/EXP");
 			}
 		}
 	}
@@ -1214,10 +1214,10 @@ public class BonusManager : MonoBehaviour
 		{
 			m_prize_claw_manager_ref.set_fast_claw_factor(m_special_item_fast_claw_factor);
 		}
-		GameUIManager gameUIManager = GameUIManager.get_instance();
-		if (gameUIManager)
+		GameUIManager game_ui_manager = GameUIManager.get_instance();
+		if (game_ui_manager)
 		{
-			gameUIManager.addTimer(get_fast_claw_timer, "Fast Claw");
+			game_ui_manager.addTimer(get_fast_claw_timer, "Fast Claw");
 		}
 	}
 
@@ -1231,10 +1231,10 @@ public class BonusManager : MonoBehaviour
 		MessageManager.display_message_static(MessageManager.MessageTypes.MSG_X2_COINS_XP);
 		m_x2_money_and_xp_active = true;
 		m_x2_money_and_xp_timer += m_x2_money_and_xp_duration;
-		GameUIManager gameUIManager = GameUIManager.get_instance();
-		if (gameUIManager)
+		GameUIManager game_ui_manager = GameUIManager.get_instance();
+		if (game_ui_manager)
 		{
-			gameUIManager.addTimer(get_x2_money_and_xp_timer, "x2 Coin/EXP");
+			game_ui_manager.addTimer(get_x2_money_and_xp_timer, "x2 Coin/EXP");
 		}
 	}
 
