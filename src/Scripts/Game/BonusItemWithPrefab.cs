@@ -35,9 +35,9 @@ public class BonusItemWithPrefab : BonusItem {
 
     public GameObject instantiate_object(BonusPrefabTypes bonus_prefab_type)
     {
-        foreach (BonusPrefabContainer b in m_bonus_prefabs) {
-            if (b.m_type == bonus_prefab_type && b.m_prefab) {
-                return (GameObject)Instantiate(b.m_prefab);
+        foreach (BonusPrefabContainer container in m_bonus_prefabs) {
+            if (container.m_type == bonus_prefab_type && container.m_prefab) {
+                return (GameObject)Instantiate(container.m_prefab);
             }
         }
         return null;
