@@ -18,8 +18,8 @@ public class Joystick : MonoBehaviour
     private float m_speed_modifer = 1.0f;
 
     private Quaternion m_base_rotation;
-    private Quaternion m_start_position;
-    private Quaternion m_final_position;
+    private Quaternion m_start_rotation;
+    private Quaternion m_final_rotation;
 
     private Vector2 m_move_direction;
 
@@ -52,22 +52,22 @@ public class Joystick : MonoBehaviour
     {
         // Return to zero
         m_move_direction = Vector2.zero;
-        m_start_position = transform.localRotation;
-        m_final_position = m_base_rotation;
+        m_start_rotation = transform.localRotation;
+        m_final_rotation = m_base_rotation;
     }
 
     public void reorient_joystick(float x, float y, bool is_y_up, float max_angle_of_rotation)
     {
         m_move_direction.x = x;
         m_move_direction.y = y;
-        m_start_position = transform.localRotation;
+        m_start_rotation = transform.localRotation;
 
         if (is_y_up)
-            m_final_position = Quaternion.Euler(-y * max_angle_of_rotation, -x * max_angle_of_rotation, 0.0f);
+            m_final_rotation = Quaternion.Euler(-y * max_angle_of_rotation, -x * max_angle_of_rotation, 0.0f);
         else
-            m_final_position = Quaternion.Euler(-y * max_angle_of_rotation, 0.0f, x * max_angle_of_rotation);
+            m_final_rotation = Quaternion.Euler(-y * max_angle_of_rotation, 0.0f, x * max_angle_of_rotation);
 
-        m_final_position = m_final_position * m_base_rotation;
+        m_final_rotation = m_final_rotation * m_base_rotation;
     }
 
     public int get_max_mana_increase()
@@ -99,13 +99,13 @@ public class Joystick : MonoBehaviour
     {
         if (m_consumable_timer && m_consumable_timer.GetCurAnim() != null)
         {
-            int frame_count = (int)(normalized_position * m_consumable_timer.GetCurAnim().GetFrameCount());
-            m_consumable_timer.SetCurFrame(frame_count);
+            int frame = (int)(normalized_position * m_consumable_timer.GetCurAnim().GetFrameCount());
+            m_consumable_timer.SetCurFrame(frame);
         }
     }
 
     public void update(float timer)
     {
-        transform.localRotation = Quaternion.Slerp(m_start_position, m_final_position, timer);
+        transform.localRotation = Quaternion.Slerp(m_start_rotation, m_final_rotation, timer);
     }
 }

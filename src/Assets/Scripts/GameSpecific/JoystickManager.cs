@@ -157,9 +157,7 @@ public class JoystickManager : MonoBehaviour
                     current.transform.localScale = Vector3.one;
 
                     // Grab the joystick
-                    Joystick joy = current.get_joystick(); 
-
-                    m_current_joystick = joy;
+                    m_current_joystick = current.get_joystick();
                     m_current_joystick_index = index;
                 }
             }
