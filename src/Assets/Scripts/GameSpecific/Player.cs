@@ -416,9 +416,9 @@ public class Player : MonoBehaviour
 					m_currency_gained(delta);
 				}
 				
-				GameUIManager gm_ui = GameUIManager.get_instance();
-				if (gm_ui) {
-					gm_ui.pulsate_coin_count_text();
+				GameUIManager ui_manager = GameUIManager.get_instance();
+				if (ui_manager) {
+					ui_manager.pulsate_coin_count_text();
 				}
 			} else {
 				m_bonus_currency += delta;

@@ -115,11 +115,11 @@ public class PrizeClaw : MonoBehaviour
 
 					Vector3 dist_diff = m_grab_position.position - item.transform.position;
 					dist_diff.y = 0.0f;
-					float collider_val = 0.0f;
+					float item_radius = 0.0f;
 					if (item.collider) {
-						collider_val = item.collider.bounds.extents.x;
+						item_radius = item.collider.bounds.extents.x;
 					}
-					prize_claw_mgr.set_grab_accuracy(dist_diff.sqrMagnitude, collider_val);
+					prize_claw_mgr.set_grab_accuracy(dist_diff.sqrMagnitude, item_radius);
 				} else {
 					return;
 				}
@@ -225,8 +225,8 @@ public class PrizeClaw : MonoBehaviour
 		PrizeClawManager prize_claw_mgr = PrizeClawManager.get_instance();
 		if (prize_claw_mgr && m_rising_fall_check_timings != null) {
 			for (int i = 0; i < m_rising_fall_check_timings.Length; ++i) {
-				float prev_time = (i == 0) ? m_rising_fall_check_timings[i] : m_rising_fall_check_timings[i] - m_rising_fall_check_timings[i - 1];
-				m_rising_fall_check_waits[i] = prev_time * prize_claw_mgr.get_rise_distance() / m_raise_rate;
+				float interval = (i == 0) ? m_rising_fall_check_timings[i] : m_rising_fall_check_timings[i] - m_rising_fall_check_timings[i - 1];
+				m_rising_fall_check_waits[i] = interval * prize_claw_mgr.get_rise_distance() / m_raise_rate;
 			}
 		}
 	}
@@ -237,8 +237,8 @@ public class PrizeClaw : MonoBehaviour
 		if (prize_claw_mgr && m_returning_fall_check_timings != null) {
 			float total_distance = prize_claw_mgr.get_return_target_vector().magnitude;
 			for (int i = 0; i < m_returning_fall_check_timings.Length; ++i) {
-				float prev_time = (i == 0) ? m_returning_fall_check_timings[i] : m_returning_fall_check_timings[i] - m_returning_fall_check_timings[i - 1];
-				m_returning_fall_check_waits[i] = prev_time * total_distance / m_return_speed;
+				float interval = (i == 0) ? m_returning_fall_check_timings[i] : m_returning_fall_check_timings[i] - m_returning_fall_check_timings[i - 1];
+				m_returning_fall_check_waits[i] = interval * total_distance / m_return_speed;
 			}
 		}
 	}

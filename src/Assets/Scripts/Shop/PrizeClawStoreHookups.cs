@@ -42,9 +42,9 @@ public class PrizeClawStoreHookups : MonoBehaviour {
 	}
 
 	private void give_mana(int amount) {
-		BonusManager bm = BonusManager.get_instance();
-		if(bm) {
-			bm.increment_mana(amount);
+		BonusManager bonus_manager = BonusManager.get_instance();
+		if(bonus_manager) {
+			bonus_manager.increment_mana(amount);
 		}
 	}
 }
