@@ -30,13 +30,13 @@ public class CollectionSet : MonoBehaviour,  IEnumerable {
 	int m_cached_tier;
 	int m_trade_in_bonus_level;
 
-	public delegate void Int3ValueChangedHandler( int new_value, int new_value2, int new_value3 );
+	public delegate void Int3ValueChangedHandler( int set_id, int new_tier, int tier_delta );
 	public delegate void IntValueChangedHandler( int new_value );
 	private event Int3ValueChangedHandler m_tier_value_changed = null;
 	private event IntValueChangedHandler m_tier_spent = null;
 	private event IntValueChangedHandler m_trade_in_level_changed = null;
 	
-	private RarityEnumerator rarity_enumerator_instance;
+	private RarityEnumerator m_rarity_enumerator;
 	
 	public void init( int id ) {
 		m_identifier = id;
@@ -336,15 +336,15 @@ public class CollectionSet : MonoBehaviour,  IEnumerable {
 	}
 	
 	public IEnumerator GetEnumerator(){
-		if(rarity_enumerator_instance == null)
+		if(m_rarity_enumerator == null)
 		{
-			rarity_enumerator_instance = new RarityEnumerator(this);
+			m_rarity_enumerator = new RarityEnumerator(this);
 		}
 		else
 		{
-			rarity_enumerator_instance = new RarityEnumerator(this);
+			m_rarity_enumerator = new RarityEnumerator(this);
 		}
-		return rarity_enumerator_instance;
+		return m_rarity_enumerator;
 	}
 	
 	private class RarityEnumerator : IEnumerator
@@ -359,7 +359,7 @@ public class CollectionSet : MonoBehaviour,  IEnumerable {
 		public bool MoveNext()
 		{
 			m_current_rarity = (CollectionSetManager.RarityTypes)((int)m_current_rarity + 1);
-			return (int)m_current_rarity <= 4; 
+			return m_current_rarity <= CollectionSetManager.RarityTypes.VERY_RARE; 
 		}
 		
 		public void Reset()

@@ -12,10 +12,10 @@ public class CollectionSetManager : MonoBehaviour {
 
 	CollectionSet[] m_collection_sets;
 	Spawner m_spawner_ref;
-	private static int[] m_prize_percent_chance = new int[]{20, 40, 60, 80, 100};
+	private static int[] s_prize_percent_chance = new int[]{20, 40, 60, 80, 100};
 	private bool m_has_displayed_prize_line_collected_help = false;
 	private bool m_has_displayed_prize_menu_help = false;
-	private int m_last_prize_collected_id;
+	private int m_last_collection_set_id;
 	
 	//This enum sets the rarity types of the prizes.
 	//CAREFUL WHEN YOU EDIT THIS.
@@ -93,7 +93,7 @@ public class CollectionSetManager : MonoBehaviour {
 		int value = UnityEngine.Random.Range( 0, 100 );
 		int i = 0;
 		for( ; i < 4; ++i ) {
-			if( value < m_prize_percent_chance[i] ) {
+			if( value < s_prize_percent_chance[i] ) {
 				break;
 			}
 		}
@@ -203,9 +203,7 @@ public class CollectionSetManager : MonoBehaviour {
 			return null;
 		}
 		
-		CollectionSet col_set = find_collection_script_with_id(collection_set_id);
-
-		return col_set;
+		return find_collection_script_with_id(collection_set_id);
 	}
 	
 	
@@ -216,8 +214,7 @@ public class CollectionSetManager : MonoBehaviour {
 		// get prize line total
 		if(col_set)
 		{
-			int prize_tier = col_set.current_tier(); 
-			return prize_tier;	
+			return col_set.current_tier();
 		}
 		
 		return 0;	
@@ -242,7 +239,7 @@ public class CollectionSetManager : MonoBehaviour {
 		CollectionSet found = find_collection_script_with_id(collection_id);
 		
 		if( found ) {
-			m_last_prize_collected_id = collection_id;
+			m_last_collection_set_id = collection_id;
 			found.increment_prize_collected(prize_rarity, amount);
 		}
 		// there is a problem if this is not true
@@ -291,11 +288,11 @@ public class CollectionSetManager : MonoBehaviour {
 	}
 	
 	public int get_last_collection_set_id() {
-		return m_last_prize_collected_id;
+		return m_last_collection_set_id;
 	}
 	
 	
-	private IEnumerator display_message_after_wait( MessageManager.MessageTypes msgID)
+	private IEnumerator display_message_after_wait( MessageManager.MessageTypes message_type)
 	{
 		GameUIManager gui_mgr = GameUIManager.get_instance();
 		
@@ -316,7 +313,7 @@ public class CollectionSetManager : MonoBehaviour {
 						yield return new WaitForFixedUpdate();
 					}
 
-					MessageManager.display_message_static(msgID);
+					MessageManager.display_message_static(message_type);
 					
 					if(SoundManager.get_instance())
 					{
