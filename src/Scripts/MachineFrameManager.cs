@@ -74,16 +74,16 @@ public class MachineFrameManager : MonoBehaviour
 					MachineFrame frame_inst = (MachineFrame)GameObject.Instantiate(m_unlockable_machine_frames[index]);
 					
 					Quaternion frame_rotation = frame_inst.transform.localRotation;
-					Vector3 frame_scale = frame_inst.transform.localPosition;
-					Vector3 frame_position = frame_inst.transform.localScale;
+					Vector3 frame_position = frame_inst.transform.localPosition;
+					Vector3 frame_scale = frame_inst.transform.localScale;
 					 
 					frame_inst.transform.parent = this.gameObject.transform;
 									
 					// restore the rotation, position and scale the object had before
 					// parenting, having the correct values is really important
 					frame_inst.transform.localRotation = frame_rotation;
-					frame_inst.transform.localPosition = frame_scale;
-					frame_inst.transform.localScale = frame_position;					
+					frame_inst.transform.localPosition = frame_position;
+					frame_inst.transform.localScale = frame_scale;					
 					
 					m_current_machine_frame = frame_inst;
 					m_current_machine_frame_index = index;				
