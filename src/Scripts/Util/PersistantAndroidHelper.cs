@@ -70,24 +70,24 @@ public class PersistantAndroidHelper : MonoBehaviour
             int num_of_consumables_gained = Mathf.Max(0, (int)(time_elapsed / consumable_regen_rate));
 
             int current_consumables = PlayerPrefs.GetInt("scene" + scene_id + "::m_current_consumable_count", -1);
-            int m_max_consumables = PlayerPrefs.GetInt("scene" + scene_id + "::max_consumables", this.m_max_consumables);
+            int max_consumables = PlayerPrefs.GetInt("scene" + scene_id + "::max_consumables", this.m_max_consumables);
 
             if (Application.loadedLevelName.Contains("MainScreen")
                 || Application.loadedLevelName.Contains("Loading")
                 || (Application.loadedLevelName.Contains("Bedroom") && scene_id == 1)
                 || (Application.loadedLevelName.Contains("Space") && scene_id == 0))
             {
-                if (current_consumables >= 0 && current_consumables < m_max_consumables)
+                if (current_consumables >= 0 && current_consumables < max_consumables)
                 {
-                    current_consumables = current_consumables + Mathf.Min(m_max_consumables - current_consumables, num_of_consumables_gained);
+                    current_consumables = current_consumables + Mathf.Min(max_consumables - current_consumables, num_of_consumables_gained);
                     PlayerPrefs.SetInt("scene" + scene_id + "::m_current_consumable_count", current_consumables);
                 }
             }
             else
             {
-                if (current_consumables >= 0 && current_consumables < m_max_consumables)
+                if (current_consumables >= 0 && current_consumables < max_consumables)
                 {
-                    int num_consumables_to_add = Mathf.Min(m_max_consumables - current_consumables, num_of_consumables_gained);
+                    int num_consumables_to_add = Mathf.Min(max_consumables - current_consumables, num_of_consumables_gained);
                     Player player = Player.get_instance();
                     if (player)
                     {
