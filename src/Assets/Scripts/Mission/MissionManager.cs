@@ -793,12 +793,12 @@ public class MissionManager : MonoBehaviour
     // checks m_pulsating as condition for the loop.
     private IEnumerator StartPulsatingTutorialObjectCoroutine()
     {
-        float m_scale_over_time_duration = 0.4f;
-        GameObject pBtn = m_current_mission.getTutorialArrowPulsateObject();
+        float scale_over_time_duration = 0.4f;
+        GameObject pulsate_object = m_current_mission.getTutorialArrowPulsateObject();
 
         if (m_pulsating)
         {
-            pBtn.transform.localScale = m_pulsating_base_scale;
+            pulsate_object.transform.localScale = m_pulsating_base_scale;
 
             while (m_pulsating)
             {
@@ -807,8 +807,8 @@ public class MissionManager : MonoBehaviour
                     while (t < 1.0f)        // scale object up to 120% normal size over the scale time
                     {
                         yield return new WaitForFixedUpdate();
-                        pBtn.transform.localScale = Vector3.Lerp(m_pulsating_base_scale, m_pulsating_base_scale * 1.20f, t);
-                        t += Time.fixedDeltaTime / m_scale_over_time_duration;
+                        pulsate_object.transform.localScale = Vector3.Lerp(m_pulsating_base_scale, m_pulsating_base_scale * 1.20f, t);
+                        t += Time.fixedDeltaTime / scale_over_time_duration;
                     }
                 }
                 {
@@ -816,12 +816,12 @@ public class MissionManager : MonoBehaviour
                     while (t < 1.0f)        // scale object back down to normal size over the scale time
                     {
                         yield return new WaitForFixedUpdate();
-                        pBtn.transform.localScale = Vector3.Lerp(m_pulsating_base_scale * 1.20f, m_pulsating_base_scale, t);
-                        t += Time.fixedDeltaTime / m_scale_over_time_duration;
+                        pulsate_object.transform.localScale = Vector3.Lerp(m_pulsating_base_scale * 1.20f, m_pulsating_base_scale, t);
+                        t += Time.fixedDeltaTime / scale_over_time_duration;
                     }
                 }
             }
-            pBtn.transform.localScale = m_pulsating_base_scale;     // after we stop pulsating, restore to the org scale
+            pulsate_object.transform.localScale = m_pulsating_base_scale;     // after we stop pulsating, restore to the org scale
 
         }
     }
