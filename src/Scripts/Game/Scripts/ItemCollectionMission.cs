@@ -111,9 +111,9 @@ public class ItemCollectionMission : Mission
         {
             case ItemCollectionMissionType.COLLECT_ALL:
                 int num_collected = 0;
-                foreach (int num in m_num_collected)
+                foreach (int item_count in m_num_collected)
                 {
-                    num_collected += num;
+                    num_collected += item_count;
                 }
                 return "" + num_collected + "/" + (m_num_collected.Length * m_num_to_collect);
 
@@ -140,9 +140,9 @@ public class ItemCollectionMission : Mission
         {
             case ItemCollectionMissionType.COLLECT_ALL:
                 int num_collected = 0;
-                foreach (int num in m_num_collected)
+                foreach (int item_count in m_num_collected)
                 {
-                    num_collected += num;
+                    num_collected += item_count;
                 }
                 set_progress((float)num_collected / (m_num_collected.Length * m_num_to_collect));
                 break;
