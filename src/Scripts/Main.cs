@@ -421,7 +421,7 @@ public class Main : MonoBehaviour
 		
 		if (m_sound_manager)
 		{
-			m_sound_manager.save_instance_date();
+			m_sound_manager.save_instance_data();
 		}
 	}
 	
@@ -487,7 +487,7 @@ public class Main : MonoBehaviour
 		
 		if (m_sound_manager)
 		{
-			m_sound_manager.load_instance_date();			
+			m_sound_manager.load_instance_data();			
 		}
 		
 		if (m_spawner && m_load_from_file == true)	

@@ -73,13 +73,13 @@ public class SoundManager : MonoBehaviour
 		m_music_on = !m_music_on;
 	}
 	
-	public void save_instance_date()
+	public void save_instance_data()
 	{
 		PlayerPrefs.SetInt("SoundManager::sound_on", m_sound_on ? 1 : 0);
 		PlayerPrefs.SetInt("SoundManager::music_on", m_music_on ? 1 : 0);
 	}
 	
-	public void load_instance_date()
+	public void load_instance_data()
 	{
 		m_sound_on = PlayerPrefs.GetInt("SoundManager::sound_on", 1) == 1;
 		m_music_on = PlayerPrefs.GetInt("SoundManager::music_on", 1) == 1;
