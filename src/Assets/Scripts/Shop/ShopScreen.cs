@@ -446,7 +446,7 @@ public class ShopScreen : MonoBehaviour
 
     public void load_instance_data(int scene, bool ads_disabled)
     {
-        for (int i = 0; i < 7; i++)
+        for (int i = 0; i < this.m_saved_unlocks.Length; i++)
         {
             this.m_saved_unlocks[i] = new uint128();
         }
