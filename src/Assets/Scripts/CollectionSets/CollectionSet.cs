@@ -36,7 +36,6 @@ public class CollectionSet : MonoBehaviour,  IEnumerable {
 	private event IntValueChangedHandler m_tier_spent = null;
 	private event IntValueChangedHandler m_trade_in_level_changed = null;
 	
-	private RarityEnumerator m_rarity_enumerator;
 	
 	public void init( int id ) {
 		m_identifier = id;
@@ -336,15 +335,7 @@ public class CollectionSet : MonoBehaviour,  IEnumerable {
 	}
 	
 	public IEnumerator GetEnumerator(){
-		if(m_rarity_enumerator == null)
-		{
-			m_rarity_enumerator = new RarityEnumerator(this);
-		}
-		else
-		{
-			m_rarity_enumerator = new RarityEnumerator(this);
-		}
-		return m_rarity_enumerator;
+		return new RarityEnumerator(this);
 	}
 	
 	private class RarityEnumerator : IEnumerator
