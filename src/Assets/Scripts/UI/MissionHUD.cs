@@ -143,11 +143,16 @@ public class MissionHUD : MonoBehaviour
 				yield return new WaitForEndOfFrame();
 			}
 
-			m_new_mission_sprite.renderer.enabled = false;
-			m_new_mission_sprite.Animating = false;
-			m_mission_text_mesh.transform.localScale = Vector3.one;
-			m_animate_new_mission_text_coroutine_lock = false;
+			end_new_mission_text_animation();
 		}
+	}
+
+	private void end_new_mission_text_animation()
+	{
+		m_new_mission_sprite.renderer.enabled = false;
+		m_new_mission_sprite.Animating = false;
+		m_mission_text_mesh.transform.localScale = Vector3.one;
+		m_animate_new_mission_text_coroutine_lock = false;
 	}
 
 	// an animation stops with this object: end it as it would have ended
@@ -155,10 +160,7 @@ public class MissionHUD : MonoBehaviour
 	{
 		if (m_animate_new_mission_text_coroutine_lock)
 		{
-			m_new_mission_sprite.renderer.enabled = false;
-			m_new_mission_sprite.Animating = false;
-			m_mission_text_mesh.transform.localScale = Vector3.one;
-			m_animate_new_mission_text_coroutine_lock = false;
+			end_new_mission_text_animation();
 		}
 	}
 
