@@ -26,9 +26,9 @@ public class BonusItemWithGenericReward : BonusItem {
 			Debug.LogError("Bonus Manager not setup properly");
 			return;
 		}
-		int modified_currency_amount = MathHelper.within(trade_in_tier, 0, m_reward_tiers.Length) ? m_reward_tiers[trade_in_tier].m_currency_amount : 0;
 		if(MathHelper.within(trade_in_tier, 0, m_reward_tiers.Length) && (get_bonus_type() == BonusManager.BonusTypes.BONUS_GENERIC_REWARDS))
 		{
+			int modified_currency_amount = m_reward_tiers[trade_in_tier].m_currency_amount;
 			if(m_reward_tiers[trade_in_tier].m_spawn_item_type == ItemBase.ItemType.ITEM_PUZZLE)
 			{
 				PuzzleManager puzzle_manager = PuzzleManager.get_instance();
